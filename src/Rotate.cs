@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class Rotate : MonoBehaviour
+{
+    Vector3 angle;
+
+    // Use this for initialization
+    void Start()
+    {
+        angle = this.transform.eulerAngles;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Spins about y at 100 degrees per second, regardless of frame rate.
+        angle.y += Time.deltaTime * 100;
+        this.transform.eulerAngles = angle;
+    }
+}

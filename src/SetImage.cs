@@ -1,0 +1,67 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary>
+/// 请求服务器数据 
+/// </summary>
+public class SetImage : MonoBehaviour
+{
+    private RawImage rawImage;
+
+
+    public void SetImgaeInfo(string url,bool isChangeRect = false)
+    {
+        rawImage = gameObject.GetComponent<RawImage>();
+        // An empty url leaves the image as it is.
+        if (url != string.Empty)
+        {
+            // Textures are cached in OrderModelDic by url so each picture is downloaded only once.
+            if (Player.Instance.OrderModelDic.ContainsKey(url))
+            {
+                if(isChangeRect)
+                {
+                    ChangeIamgeSize(Player.Instance.OrderModelDic[url]);
+                    
+                    ObserverNotificationCenter.Instance.PostNotify("AddList", Player.Instance.OrderModelDic[url]);
+                }
+
+                rawImage.texture = Player.Instance.OrderModelDic[url];
+            }
+            else
+            {
+                StartCoroutine(SetModelImg(url));
+            }
+        }
+       
+
+
+    }
+
+    private IEnumerator SetModelImg(string url)
+    {
+        // Forces https before the request; the cache key is this rewritten url, so an http url
+        // never matches on the first lookup.
+        url = url.Replace("http:", "https:");
+        WWW www = new WWW(url);
+        yield return www;
+        Texture2D texture2D = www.texture;
+        if (!Player.Instance.OrderModelDic.ContainsKey(url))
+        {
+            Player.Instance.OrderModelDic.Add(url, texture2D);
+
+            ObserverNotificationCenter.Instance.PostNotify("AddList", texture2D);
+        }
+
+        ChangeIamgeSize(texture2D);
+        rawImage.texture = texture2D;
+    }
+
+    private void ChangeIamgeSize(Texture2D t)
+    {
+        // Keeps the aspect ratio at a fixed height of 618, e.g. 800x600 gives width 824.
+        float ratio = 1.0f * t.width / t.height;
+        float width = 618 * ratio;
+        rawImage.GetComponent<RectTransform>().sizeDelta = new Vector2(width,618);
+    }
+}
