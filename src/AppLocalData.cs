@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
-using Network;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.Events;
@@ -460,7 +459,8 @@ public class AppLocalData:MonoBehaviour
     void LoadMaterialFmlData()
     {
         fmlMaterialData.Clear();
-        string filePath = Path.Combine(Application.streamingAssetsPath, fmlMaterialDataFileName);
+        string filePath = PathForFile(fmlMaterialDataFileName, "Json");
+        if (!File.Exists(filePath)) filePath = Path.Combine(Application.streamingAssetsPath, fmlMaterialDataFileName);
         string tempData = string.Empty;
 
         if (Application.platform == RuntimePlatform.Android)
@@ -899,7 +899,7 @@ public class AppLocalData:MonoBehaviour
     IEnumerator SendModelId(int modelID)
     {
         WWWForm formData = new WWWForm();
-        formData.AddField("customizationAppModel3dJygId", modelID);
+        formData.AddField("customizationAppModel3dSyrevikId", modelID);
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.modelInfoUrl, formData);
         yield return webRequest.SendWebRequest();
 

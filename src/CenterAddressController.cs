@@ -248,7 +248,7 @@ public class CenterAddressController : MonoBehaviour {
 
             obj.SetActive(true);
             SetAddressInfom infom = obj.GetComponent<SetAddressInfom>();
-            infom.SetInfo(i);
+            infom.SetInfo(address.id);
             Button btn = obj.transform.GetChild(1).GetComponent<Button>();
             // The button is clicked through its second child. Each rebuild adds another listener
             // to reused rows without removing the old ones.

@@ -29,6 +29,7 @@ public enum DragType
 
 public enum ViewScenes
 {
+    NoView,
     MainView,
     ChooseClothesView,
     ChoosePatternView,

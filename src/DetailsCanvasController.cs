@@ -71,7 +71,7 @@ public class DetailsCanvasController : MonoBehaviour
         // Remembered so the retry from the network error dialog resends the same model.
         CurmodelID = modelID;
         WWWForm formData = new WWWForm();
-        formData.AddField("customizationAppModel3dJygId", modelID);
+        formData.AddField("customizationAppModel3dSyrevikId", modelID);
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.modelInfoUrl, formData);
         yield return webRequest.SendWebRequest();
 

@@ -31,6 +31,18 @@ public class GlobalConstant {
 
 	}
 
+	//Notification Name
+	public static class NtName{
+		public static string DownLoadSticker = "DownLoadSticker";
+		public static string RefreshStickerList = "RefreshStickerList";
+		public static string DianZanShow = "DianZanShow";
+		public static string AddCommentCount = "AddCommentCount";
+		public static string OpenLogin = "OpenLogin";
+		public static string LoadStickerFromServer = "LoadStickerFromServer";
+		public static string StickerFromServerCallback = "StickerFromServerCallback";
+		public static string StickerByPageCallback = "StickerByPageCallback";
+	}
+
 	/// <summary>
 	/// Static field initialisers run once, when URL is first touched, so each address captures
 	/// RealmName at that moment; setting RealmName afterwards leaves these strings unchanged. The

@@ -225,8 +225,7 @@ public class GotoShowController : MonoBehaviour
         string url = AppLocalData.RealmName + "/file/upload";
 
         WWWForm form = new WWWForm();
-        // The field key is sent exactly as written, including the trailing space.
-        form.AddBinaryData("file ", bytes);
+        form.AddBinaryData("file", bytes);
 
         UnityWebRequest webRequest = UnityWebRequest.Post(url, form);
         yield return webRequest.SendWebRequest();

@@ -27,6 +27,7 @@ public  class LanguageHelper{
 		lgFileName=aLgFileName;
 		aLgTranslationList.translations.Clear();
 		translations.Clear();
+		ReadTranslationFromJson();
 	}
 	
 	//Rellena la lista a partir del .json

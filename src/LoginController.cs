@@ -233,7 +233,7 @@ public class LoginController : MonoBehaviour
         }
     }
 
-    public static ServerLoginData userServerLoginData = new ServerLoginData();
+    public static ServerLoginData userServerLoginData;
 
     public void OnRegister()
     {
@@ -345,6 +345,7 @@ public class LoginController : MonoBehaviour
                 {
                     errorTextLogin.text = userServerLoginData.msg;
                 }
+                userServerLoginData = null;
             }
         }
     }

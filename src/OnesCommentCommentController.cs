@@ -31,7 +31,7 @@ public class OnesCommentCommentController : MonoBehaviour {
         timer = 0f;
         if (clickCount % 2 != 0) {
           // The like is sent with toUserId as the related user, not the author's userId.
-          Player.Instance.ClickPraiseBtn(commentData.id, PraiseType.Comment, commentData.toUserId);
+          Player.Instance.ClickPraiseBtn(commentData.id, PraiseType.CommentaryComments, commentData.toUserId);
         }
 
         clickCount = 0;

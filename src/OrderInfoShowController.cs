@@ -102,19 +102,19 @@ public class OrderInfoShowController : MonoBehaviour
             Destroy(itemList[i]);
         }
         itemList = new List<GameObject>();
-        for (int i = 0; i < info.customizationAppIndentSubsidiaryJygModels.Count; i++)
+        for (int i = 0; i < info.customizationAppIndentSubsidiarySyrevikModels.Count; i++)
         {
             GameObject gameObj = Instantiate(itemShowPre);
             gameObj.transform.SetParent(itemShowParent);
             gameObj.transform.localScale = Vector3.one;
             gameObj.SetActive(true);
             OrdreItemController controller = gameObj.GetComponent<OrdreItemController>();
-            controller.SetInfo(info.customizationAppIndentSubsidiaryJygModels[i]);
+            controller.SetInfo(info.customizationAppIndentSubsidiarySyrevikModels[i]);
             itemList.Add(gameObj);
         }
         // Together with the line above, the net change is (new count − old count)·333, so the rect
         // grows or shrinks only by the rows added or removed.
-        height += (info.customizationAppIndentSubsidiaryJygModels.Count - 1) * 333;
+        height += (info.customizationAppIndentSubsidiarySyrevikModels.Count - 1) * 333;
         itemShowRect.sizeDelta += new Vector2(0, height);
     }
     private DateTime GetDateTime(string timeStamp)
@@ -165,6 +165,7 @@ public class OrderInfoShowController : MonoBehaviour
     public void OnClickPayBtn()
     {
         Player.Instance.payId = info.id;
+        UIManager.Instance.OpenPayCanvas(OpenPayPath.BuyCar).RePay();
     }
     public void OnClickGetBtn()
     {
@@ -175,8 +176,7 @@ public class OrderInfoShowController : MonoBehaviour
         WWWForm formData = new WWWForm();
         formData.AddField("token", LoginController.userServerLoginData.result.token);
         formData.AddField("userId", LoginController.userServerLoginData.result.user.id);
-        // The form key is sent exactly as written, including the trailing space.
-        formData.AddField("customizationAppIndentJygId ", info.id);
+        formData.AddField("customizationAppIndentSyrevikId", info.id);
 
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.ConfirmOrder, formData);
         yield return webRequest.SendWebRequest();
@@ -207,8 +207,7 @@ public class OrderInfoShowController : MonoBehaviour
         WWWForm formData = new WWWForm();
         formData.AddField("token", LoginController.userServerLoginData.result.token);
         formData.AddField("userId", LoginController.userServerLoginData.result.user.id);
-        // The form key is sent exactly as written, including the trailing space.
-        formData.AddField("id ", info.id);
+        formData.AddField("id", info.id);
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.DeleteMainOrder, formData);
         yield return webRequest.SendWebRequest();
         if (webRequest.isNetworkError || webRequest.isHttpError)

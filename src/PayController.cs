@@ -990,6 +990,50 @@ public class PayController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// 未付款订单付款
+    /// </summary>
+    public void RePay()
+    {
+        StartCoroutine(SendPay());
+    }
+
+    IEnumerator SendPay()
+    {
+        WWWForm formData = new WWWForm();
+        formData.AddField("token", LoginController.userServerLoginData.result.token);
+        formData.AddField("userId", LoginController.userServerLoginData.result.user.id);
+        formData.AddField("id", Player.Instance.payId);
+        UnityWebRequest webRequest = UnityWebRequest.Post(payURL, formData);
+        yield return webRequest.SendWebRequest();
+        if (webRequest.isNetworkError || webRequest.isHttpError)
+        {
+            UIManager.Instance.OpenBtnTips("网络断开连接！", RePay, false);
+        }
+        else if (webRequest.responseCode == 200)
+        {
+            payData = new PayData();
+            JsonUtility.FromJsonOverwrite(webRequest.downloadHandler.text, payData);
+            if (payData.status != 0)
+            {
+                UIManager.Instance.OpenTipsUI("获取信息失败，请重新登录");
+                yield break;
+            }
+            UIManager.Instance.myCallBack = delegate
+            {
+                UIManager.Instance.CloseUI(GlobalConstant.UIName.PayCanvas);
+            };
+            if (string.IsNullOrEmpty(payData.result.aliPay))
+            {
+                Buy(payData.result.wxPay);
+            }
+            else
+            {
+                Buy(payData.result.aliPay);
+            }
+        }
+    }
+
     public void OnClickDetailsBtn()
     {
         GameObject go = UIManager.Instance.OpenUI(GlobalConstant.UIName.DetailsCanva);

@@ -267,6 +267,10 @@ public class SceneController : MonoBehaviour
                 UIManager.Instance.CloseUI(GlobalConstant.UIName.MenuCanvas);
             }
         }
+        else
+        {
+            yield return StartCoroutine(LoadSceneAndSetActive(sceneName));
+        }
 
         // Waiting one frame lets the new view's Awake and Start run before AfterSceneLoad
         // listeners are called.
@@ -1011,9 +1015,7 @@ public class SceneController : MonoBehaviour
     {
         string url = AppLocalData.RealmName + "/file/upload";
         WWWForm form = new WWWForm();
-        // The form field name includes a trailing space, and the server receives it exactly as
-        // written.
-        form.AddBinaryData("file ", bytes);
+        form.AddBinaryData("file", bytes);
         UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Post(url, form);
         yield return webRequest.SendWebRequest();
         if (webRequest.isNetworkError || webRequest.isHttpError)

@@ -48,3 +48,16 @@ public class ServerStickersData
 	public List<ServerStickerResult> result ;
 	public int status;
 }
+
+/// <summary>
+/// Reply to the sticker save (URL.AddStickerUrl): one sticker, whose id names the saved PNG.
+/// </summary>
+[System.Serializable]
+public class ServerStickerData
+{
+	public string action;
+	public string e_msg;
+	public string msg;
+	public ServerStickerResult result;
+	public int status;
+}

@@ -77,6 +77,7 @@ public class StickerManagerController : MonoBehaviour
         ObserverNotificationCenter.Instance.AddObserver(this, GlobalConstant.NtName.LoadStickerFromServer, LoadStickerFromServer);
         ObserverNotificationCenter.Instance.AddObserver(this, GlobalConstant.NtName.StickerFromServerCallback, StickerFromServerCallback);
         ObserverNotificationCenter.Instance.AddObserver(this, GlobalConstant.NtName.StickerByPageCallback, StickerByPageCallback);
+        ObserverNotificationCenter.Instance.AddObserver(this, "DeleteSticker", DeleteSticker);
     }
 
     private void OnDestroy()
@@ -87,6 +88,7 @@ public class StickerManagerController : MonoBehaviour
         ObserverNotificationCenter.Instance.RemoveObserver(this, GlobalConstant.NtName.LoadStickerFromServer);
         ObserverNotificationCenter.Instance.RemoveObserver(this, GlobalConstant.NtName.StickerFromServerCallback);
         ObserverNotificationCenter.Instance.RemoveObserver(this, GlobalConstant.NtName.StickerByPageCallback);
+        ObserverNotificationCenter.Instance.RemoveObserver(this, "DeleteSticker");
     }
 
     void SetPositionIcon()
@@ -141,8 +143,8 @@ public class StickerManagerController : MonoBehaviour
     {
         foreach (StickerCateg value in System.Enum.GetValues(typeof(StickerCateg)))
         {
-            // The 实时 category never gets a tab.
-            if (value != StickerCateg.实时)
+            // The 最近 category never gets a tab.
+            if (value != StickerCateg.最近)
             {   
                 CreateCategBttn(value, activeCatg);
             }

@@ -20,7 +20,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30f;
 
         /// <summary>Runs one frame: Start for new behaviours, Update, coroutines, then advances the clock.</summary>
-        public static void Frame() { throw new NotImplementedException(); }
+        public static void Frame() { Runtime.Frame(); }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -29,30 +29,50 @@ namespace UnityEngine
         internal static int pendingRequests;
 
         /// <summary>Runs frames until no request is pending and none started for a few frames (or maxFrames pass).</summary>
-        public static void WaitIdle(int maxFrames = 3000) { throw new NotImplementedException(); }
+        public static void WaitIdle(int maxFrames = 3000)
+        {
+            int quiet = 0;
+            for (int i = 0; i < maxFrames && quiet < 5; i++)
+            {
+                Frame();
+                quiet = Runtime.Busy() ? 0 : quiet + 1;
+            }
+        }
 
         /// <summary>Resources.Load&lt;GameObject&gt;(path) answers the prefab this builder makes (built once, kept out of the scene).</summary>
-        public static void RegisterPrefab(string resourcesPath, Func<GameObject> build) { throw new NotImplementedException(); }
+        public static void RegisterPrefab(string resourcesPath, Func<GameObject> build) { Resources.RegisterPrefab(resourcesPath, build); }
 
         /// <summary>SceneManager.LoadSceneAsync(name) runs this builder (it creates the scene's objects).</summary>
-        public static void RegisterScene(string sceneName, Action build) { throw new NotImplementedException(); }
+        public static void RegisterScene(string sceneName, Action build)
+        {
+            Runtime.s_SceneBuilders[sceneName] = build;
+            if (!Runtime.s_SceneOrder.Contains(sceneName)) Runtime.s_SceneOrder.Add(sceneName);
+        }
 
         /// <summary>AndroidJavaClass(javaClass) hands its calls to this plugin.</summary>
-        public static void RegisterPlugin(string javaClass, IAndroidPlugin plugin) { throw new NotImplementedException(); }
+        public static void RegisterPlugin(string javaClass, IAndroidPlugin plugin) { AndroidJavaObject.s_Plugins[javaClass] = plugin; }
 
         /// <summary>UnitySendMessage: calls method(arg) on the components of the active GameObject with that name.</summary>
-        public static void SendMessage(string gameObjectName, string method, string arg) { throw new NotImplementedException(); }
+        public static void SendMessage(string gameObjectName, string method, string arg)
+        {
+            GameObject go = GameObject.Find(gameObjectName);
+            if (go == null) { Debug.LogError("SendMessage: GameObject " + gameObjectName + " not found"); return; }
+            go.SendMessage(method, arg);
+        }
 
         /// <summary>Key pressed during the next frame: GetKeyDown/GetKey true for that frame, GetKeyUp the frame after.</summary>
-        public static void PressKeys(params KeyCode[] keys) { throw new NotImplementedException(); }
+        public static void PressKeys(params KeyCode[] keys) { Input.Press(keys); }
 
         /// <summary>Axis values that Input.GetAxis answers until changed.</summary>
-        public static void SetAxis(string axis, float value) { throw new NotImplementedException(); }
+        public static void SetAxis(string axis, float value) { Input.s_Axes[axis] = value; }
 
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>The root GameObjects of the loaded scenes (not prefabs), in creation order.</summary>
-        public static IEnumerable<GameObject> SceneRoots() { throw new NotImplementedException(); }
+        public static IEnumerable<GameObject> SceneRoots() { return Runtime.SceneRootList(); }
+
+        /// <summary>False while the host builds objects whose fields it sets itself: no placeholders then.</summary>
+        public static bool Placeholders { get; set; } = true;
     }
 }

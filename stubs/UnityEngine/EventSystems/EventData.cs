@@ -1,0 +1,20 @@
+// Stand-in for Unity's UnityEngine.EventSystems event data: AbstractEventData, BaseEventData, PointerEventData.
+namespace UnityEngine.EventSystems
+{
+    public abstract class AbstractEventData
+    {
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        /// <summary>Screen position of the pointer.</summary>
+        public Vector2 position { get; set; }
+    }
+}

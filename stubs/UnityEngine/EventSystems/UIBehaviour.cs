@@ -1,0 +1,19 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour: the base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable() { }
+        protected virtual void OnDisable() { }
+
+        public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+    }
+}

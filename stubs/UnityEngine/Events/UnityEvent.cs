@@ -1,0 +1,40 @@
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and the UnityEvent family (runtime listeners only).
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        internal readonly List<System.Delegate> listeners = new List<System.Delegate>();
+
+        public void RemoveAllListeners() { listeners.Clear(); }
+
+        // Listeners added or removed while invoking take effect on the next Invoke, as in Unity.
+        internal System.Delegate[] Snapshot() { return listeners.ToArray(); }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+
+        public void Invoke()
+        {
+            foreach (var d in Snapshot()) ((UnityAction)d)();
+        }
+    }
+
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+}
