@@ -130,7 +130,7 @@ public class LoginController : MonoBehaviour
         {
             sendCodeTime = sendCodeTime - Time.deltaTime;
             // Truncates the seconds, so the label shows 59 right after 60.
-            sendCodeWaitBttn.GetComponentInChildren<Text>().text = ((int)sendCodeTime).ToString() + "秒";
+            sendCodeWaitBttn.GetComponentInChildren<Text>(true).text = ((int)sendCodeTime).ToString() + "秒";
         }
         else
         {
@@ -382,7 +382,7 @@ public class LoginController : MonoBehaviour
                 sendCodeBttn.SetActive(false);
                 // Starts the 60-second cooldown that Update counts down.
                 sendCodeTime = 60f;
-                sendCodeWaitBttn.GetComponentInChildren<Text>().text = ((int)sendCodeTime).ToString() + "秒";
+                sendCodeWaitBttn.GetComponentInChildren<Text>(true).text = ((int)sendCodeTime).ToString() + "秒";
                 sendCodeWaitBttn.SetActive(true);
             }
         }

@@ -232,15 +232,7 @@ public class Player : MonoBehaviour
             UIManager.Instance.OpenBtnTips("网络断开连接！", () => StartCoroutine(SendPraise(targetId, type, targetUserId)), false);
             yield break;
         }
-        if (webRequest.responseCode == 200)
-        {
-            ScreenShotData data = new ScreenShotData();
-            JsonUtility.FromJsonOverwrite(webRequest.downloadHandler.text, data);
-            if (data.status != 0)
-            {
-                Debug.LogError("ClickPraise: " + data.msg);
-            }
-        }
+        // The reply is not read: the caller already shows the new state.
     }
     #endregion
 

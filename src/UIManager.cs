@@ -40,18 +40,16 @@ public class UIManager : MonoBehaviour
     public GameObject OpenUI(string uiName)
     {
         GameObject go;
-        if (uiDic.TryGetValue(uiName, out go) && go != null)
+        if (!uiDic.TryGetValue(uiName, out go) || go == null)
         {
-            go.SetActive(true);
-            go.transform.SetAsLastSibling();
-            return go;
+            GameObject prefab = Resources.Load<GameObject>(UIPath + uiName);
+            go = Instantiate(prefab);
+            go.name = uiName;
+            go.transform.SetParent(transform, false);
+            uiDic[uiName] = go;
         }
-        GameObject prefab = Resources.Load<GameObject>(UIPath + uiName);
-        go = Instantiate(prefab);
-        go.name = uiName;
-        go.transform.SetParent(transform, false);
+        go.SetActive(true);
         go.transform.SetAsLastSibling();
-        uiDic[uiName] = go;
         return go;
     }
 
@@ -216,6 +214,7 @@ public class UIManager : MonoBehaviour
                 GameObject item = Instantiate(itemPre);
                 item.transform.SetParent(content, false);
                 item.transform.localScale = Vector3.one;
+                item.SetActive(true);
                 item.GetComponent<OrderInfoShowController>().SetOrderInfo(info);
             }
         });

@@ -19,19 +19,16 @@ public class VirtualJoystick : MonoBehaviour, IDragHandler, IPointerUpHandler, I
 
     public virtual void OnDrag(PointerEventData ped)
     {
-        Vector2 pos;
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(bgImg.rectTransform, ped.position, ped.pressEventCamera, out pos))
-        {
-            // The local point is relative to the centre pivot, so dividing by the size gives
-            // -0.5..0.5 on each axis, doubled to -1..1.
-            pos.x = pos.x / bgImg.rectTransform.sizeDelta.x;
-            pos.y = pos.y / bgImg.rectTransform.sizeDelta.y;
-            inputVector = new Vector3(pos.x * 2, 0, pos.y * 2);
-            inputVector = (inputVector.magnitude > 1.0f) ? inputVector.normalized : inputVector;
+        // On a screen-space overlay canvas the base's position is its centre in screen pixels, so
+        // the finger's offset divided by the size is -0.5..0.5 on each axis, doubled to -1..1.
+        Vector2 pos = ped.position - (Vector2)bgImg.rectTransform.position;
+        pos.x = pos.x / bgImg.rectTransform.sizeDelta.x;
+        pos.y = pos.y / bgImg.rectTransform.sizeDelta.y;
+        inputVector = new Vector3(pos.x * 2, 0, pos.y * 2);
+        inputVector = (inputVector.magnitude > 1.0f) ? inputVector.normalized : inputVector;
 
-            // The knob follows the finger, up to a third of the base size from the centre.
-            joystickImg.rectTransform.anchoredPosition = new Vector2(inputVector.x * (bgImg.rectTransform.sizeDelta.x / 3), inputVector.z * (bgImg.rectTransform.sizeDelta.y / 3));
-        }
+        // The knob follows the finger, up to a third of the base size from the centre.
+        joystickImg.rectTransform.anchoredPosition = new Vector2(inputVector.x * (bgImg.rectTransform.sizeDelta.x / 3), inputVector.z * (bgImg.rectTransform.sizeDelta.y / 3));
     }
 
     public virtual void OnPointerDown(PointerEventData ped)

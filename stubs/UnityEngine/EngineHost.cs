@@ -35,6 +35,7 @@ namespace UnityEngine
             for (int i = 0; i < maxFrames && quiet < 5; i++)
             {
                 Frame();
+                if (PendingRequests > 0) System.Threading.Thread.Sleep(2);
                 quiet = Runtime.Busy() ? 0 : quiet + 1;
             }
         }
@@ -74,5 +75,8 @@ namespace UnityEngine
 
         /// <summary>False while the host builds objects whose fields it sets itself: no placeholders then.</summary>
         public static bool Placeholders { get; set; } = true;
+
+        /// <summary>Gives the component's null serialized engine-typed fields their placeholders now (after the host set its own).</summary>
+        public static void FillPlaceholders(Component c) { UnityEngine.Placeholders.Fill(c); }
     }
 }

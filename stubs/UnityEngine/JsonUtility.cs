@@ -116,7 +116,10 @@ namespace UnityEngine
                 Type t = m_Field.FieldType;
                 if (t == typeof(string)) return "";
                 if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-                return Cloner.Create(t);
+                v = Cloner.Create(t);
+                // Reused objects are filled in place, so the new one must sit in the field.
+                if (!t.IsValueType) m_Field.SetValue(target, v);
+                return v;
             }
         }
     }

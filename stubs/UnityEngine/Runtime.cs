@@ -294,6 +294,7 @@ namespace UnityEngine
         internal static AsyncOperation QueueUnload(SceneData scene)
         {
             if (scene == null || !s_Scenes.Contains(scene)) { Debug.LogError("Scene to unload is invalid"); return null; }
+            if (s_Scenes.Count <= 1) { Debug.LogError("Unloading the last loaded scene is not supported"); return null; }
             var op = new AsyncOperation();
             s_SceneOps.Add(() =>
             {
