@@ -32,7 +32,7 @@ public sealed class App : IDisposable
     {
         Dir = dir ?? Directory.CreateTempSubdirectory("app").FullName;
         string hostDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../host/bin",
-            new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name, "net10.0", "Host.dll"));
+            new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0", "Host.dll"));
         var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         info.ArgumentList.Add(hostDll);
         info.ArgumentList.Add("--server");
