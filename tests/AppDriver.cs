@@ -88,6 +88,24 @@ public sealed class App : IDisposable
 
     public string Screen() => Do("show");
 
+    /// <summary>Registers a new user through the login panel (code from the SMS stand-in) and logs in; answers the phone.</summary>
+    public string SignIn(string password = "secret1")
+    {
+        string phone = Shop.NewPhone();
+        Do("click RegisterBtn");
+        Do("type PhoneField " + phone);
+        Do("click SendCodeBtn");
+        Do("type CodeField " + Shop.State.Codes[phone]);
+        Do("click NextBtn");
+        Do("type NewPasswordField " + password);
+        Do("type NewPasswordReField " + password);
+        Do("click OkBtn");
+        Do("type UserField " + phone);
+        Do("type PasswdField " + password);
+        Do("call LoginController LoginController OnLogin");
+        return phone;
+    }
+
     public string Log => File.Exists(Path.Combine(Dir, "log.txt")) ? File.ReadAllText(Path.Combine(Dir, "log.txt")) : "";
 
     public void Dispose()
