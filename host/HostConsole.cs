@@ -122,12 +122,35 @@ public class HostConsole
 
     // ---- finding objects ----
 
-    /// <summary>A '/'-joined path from a root, or a bare name, among active objects.</summary>
+    /// <summary>A '/'-joined path from a root, or a bare name, among active objects; path#n picks the n-th match.</summary>
     static GameObject Find(string path)
     {
-        GameObject go = GameObject.Find(path);
+        int hash = path.LastIndexOf('#');
+        GameObject go = hash > 0 && int.TryParse(path.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out int n)
+            ? Nth(path.Substring(0, hash).Split('/'), n) : GameObject.Find(path);
         if (go == null) throw new ArgumentException("no active object '" + path + "'");
         return go;
+    }
+
+    /// <summary>path#n: the n-th (from 0) active object, in the order show lists them, whose path ends with these names.</summary>
+    static GameObject Nth(string[] parts, int n)
+    {
+        var all = new List<GameObject>();
+        foreach (GameObject root in EngineHost.SceneRoots()) Active(root, all);
+        return all.Where(g =>
+        {
+            Transform t = g.transform;
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.gameObject.name != parts[i]) return false;
+            return true;
+        }).Skip(n).FirstOrDefault();
+    }
+
+    static void Active(GameObject go, List<GameObject> all)
+    {
+        if (!go.activeInHierarchy) return;
+        all.Add(go);
+        foreach (Transform t in go.transform) Active(t.gameObject, all);
     }
 
     static T Get<T>(string path) where T : Component
@@ -180,7 +203,7 @@ public class HostConsole
 
     // ---- show ----
 
-    /// <summary>An indented tree of the active objects that hold UI components (or lead to some), with their values.</summary>
+    /// <summary>An indented tree of the active objects that hold UI components or renderers (or lead to some), with their values.</summary>
     static string Show()
     {
         var sb = new StringBuilder();
@@ -218,6 +241,7 @@ public class HostConsole
                 case Button b: sb.Append(" [button").Append(Wired(go)).Append(b.interactable ? "" : " disabled").Append(']'); break;
                 case RawImage r: sb.Append(" (raw ").Append(r.texture != null ? r.texture.name : "none").Append(')'); break;
                 case Image i: sb.Append(" (image").Append(i.sprite != null ? " " + i.sprite.name : "").Append(')'); break;
+                case Renderer rd: sb.Append(" (texture ").Append(rd.material != null && rd.material.mainTexture != null ? rd.material.mainTexture.name : "none").Append(')'); break;
             }
         }
         return sb.ToString();

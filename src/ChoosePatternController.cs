@@ -598,12 +598,13 @@ public class ChoosePatternController : ViewController
 
     public void OnShowStickerPositionMenu()
     {
-        // Sticker positions reuse the first content panel and the fabric panel's visibility.
+        // Sticker positions reuse the first content panel and the fabric panel's visibility; the
+        // panel is shown first, as the buttons' pictures are found among active children.
         ListContent = patternContent1;
-        LoadStickerPosition();
         ClothItemShow.SetActive(false);
         FabricMaterialShow.SetActive(true);
         StickerShow.SetActive(false);
+        LoadStickerPosition();
         Resources.UnloadUnusedAssets();
     }
 

@@ -35,6 +35,8 @@ public class StickerAction : MonoBehaviour
 		imageDel.SetActive(AppLocalData.currStickerCateg == StickerCateg.我的 || isSavedLocally);
 		imageDownload.SetActive(AppLocalData.currStickerCateg != StickerCateg.我的 && !isSavedLocally);
 
+		// OnEnable runs again each time the item is refilled (StickRawImageController.Create): keep one listener.
+		GetComponent<Button> ().onClick.RemoveAllListeners ();
 		GetComponent<Button> ().onClick.AddListener (delegate  {
 			OnStickerActionClick ();
 		});
