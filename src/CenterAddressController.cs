@@ -223,7 +223,9 @@ public class CenterAddressController : MonoBehaviour {
     public void CreateAddressInfo()
     {
 
-        // Old rows are hidden rather than destroyed and reused by position below.
+        // Old rows are hidden rather than destroyed and reused by position below; rows destroyed
+        // by their delete button are dropped.
+        addressInfoBtnLit.RemoveAll(item => item == null);
         foreach (var item in addressInfoBtnLit)
         {
             item.SetActive(false);

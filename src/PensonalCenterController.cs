@@ -37,7 +37,8 @@ public class PensonalCenterController : MonoBehaviour {
 		// The entry must exist before its fields are set, because the indexer throws on a missing
 		// key.
 		if (!AppLocalData.personalInfoDic.ContainsKey(AppLocalData.userLoginNum)) {
-			AppLocalData.personalInfoDic.Add(AppLocalData.userLoginNum, new personalInfoData());
+			// The id is the key the entry is read back under at the next start.
+			AppLocalData.personalInfoDic.Add(AppLocalData.userLoginNum, new personalInfoData { id = AppLocalData.userLoginNum });
 		}
 		AppLocalData.personalInfoDic[AppLocalData.userLoginNum].content = conetnt;
 		AppLocalData.personalInfoDic[AppLocalData.userLoginNum].title = title;
