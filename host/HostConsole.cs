@@ -122,10 +122,14 @@ public class HostConsole
 
     // ---- finding objects ----
 
-    /// <summary>A '/'-joined path from a root, or a bare name, among active objects.</summary>
+    /// <summary>A '/'-joined path from a root, or a bare name, among active objects; "path#n" is the n-th active sibling of that name (list rows).</summary>
     static GameObject Find(string path)
     {
-        GameObject go = GameObject.Find(path);
+        int hash = path.LastIndexOf('#');
+        GameObject go = GameObject.Find(hash > 0 ? path.Substring(0, hash) : path);
+        if (go != null && hash > 0 && go.transform.parent != null)
+            go = go.transform.parent.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy && g.name == go.name)
+                .Skip(int.Parse(path.Substring(hash + 1), CultureInfo.InvariantCulture) - 1).FirstOrDefault();
         if (go == null) throw new ArgumentException("no active object '" + path + "'");
         return go;
     }

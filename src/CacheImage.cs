@@ -61,6 +61,8 @@ public class CacheImage
         Texture2D texture;
         if (File.Exists(file))
         {
+            // A cached picture also arrives on a later frame, as a download does, so it lands after the caller's own texture changes.
+            yield return null;
             texture = new Texture2D(2, 2);
             texture.LoadImage(File.ReadAllBytes(file));
         }

@@ -700,9 +700,10 @@ public class SceneController : MonoBehaviour
             // The text is set after the end of the frame so a message posted while the UI is being
             // built still shows.
             yield return new WaitForEndOfFrame();
+            // Shown first: GetComponentInChildren finds the text only on an active panel.
+            MessagePanel.SetActive(true);
             MessagePanel.GetComponentInChildren<Text>().text = message;
             Image img = MessagePanel.GetComponentInChildren<Image>();
-            MessagePanel.SetActive(true);
             // Alpha starts at 0 and fades to 1 over the same time the panel stays visible.
             FadeToWhite(img, delay);
             yield return new WaitForSeconds(delay);

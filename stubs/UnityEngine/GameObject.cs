@@ -140,13 +140,13 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (includeInactive || activeInHierarchy)
-            {
-                T own = GetComponent<T>();
-                if (own != null) return own;
-            }
+            // As Unity: the object it is called on is searched even when inactive; its children only when active.
+            T own = GetComponent<T>();
+            if (own != null) return own;
+            if (!includeInactive && !activeInHierarchy) return default(T);
             foreach (Transform child in transform.m_Children)
             {
+                if (!includeInactive && !child.m_GameObject.activeSelf) continue;
                 T found = child.m_GameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null) return found;
             }

@@ -28,6 +28,9 @@ namespace UnityEngine
         public static float GetAxis(string axisName)
         {
             float v;
+            // Unity's default input settings: the arrow keys drive Horizontal and Vertical.
+            if (axisName == "Horizontal" && (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.LeftArrow))) return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+            if (axisName == "Vertical" && (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.DownArrow))) return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
             return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
         }
 
