@@ -51,7 +51,8 @@ public class HostConsole
             answer = "error: " + e.GetType().Name + ": " + e.Message;
         }
         if (!Quit && a[0] != "wait") EngineHost.WaitIdle();
-        return answer;
+        string tips = TipsEcho.Take();
+        return tips.Length == 0 ? answer : answer.Length == 0 ? tips : answer + "\n" + tips;
     }
 
     string Do(string cmd, List<string> a, string line)
