@@ -86,9 +86,12 @@ public class ShopTests
         lock (Shop.State) return Shop.State.Orders.Where(o => o.userId == UserId(phone)).OrderBy(o => o.id).ToList();
     }
 
-    /// <summary>My orders, from the My tab's button.</summary>
+    /// <summary>My orders, from the My tab's button (the order list and the pattern view closed first).</summary>
     static string MyOrders(App app)
     {
+        string screen = app.Screen();
+        if (screen.Contains("MyOrderCanvas")) app.Do("click MyOrderCanvas/CloseBtn");
+        if (screen.Contains("ChoosePatternView")) app.Do("click ChoosePatternView(Clone)/CloseBtn");
         app.Do("click MyTab");
         app.Do("click MyOrderBtn");
         return app.Screen();
@@ -191,5 +194,232 @@ public class ShopTests
         Assert.Contains("PayBtn", cart);
         app.Do("toggle ShoppingItem(Clone)/Toggle off");
         Assert.DoesNotContain("Bottom", app.Screen());
+    }
+
+    // ---- J5.6 quantities, J5.10 close the cart ----
+
+    [Fact]
+    public void QuantityChangesReachTheServerWhenTheCartCloses()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M");
+        OpenCart(app);
+        app.Do("click ShoppingItem(Clone)/ReduceBtn");
+        Assert.Contains("Count: \"1\"", app.Screen());
+        app.Do("toggle ShoppingItem(Clone)/Toggle on");
+        app.Do("click ShoppingItem(Clone)/AddBtn");
+        app.Do("click ShoppingItem(Clone)/AddBtn");
+        string cart = app.Screen();
+        Assert.Contains("Count: \"3\"", cart);
+        Assert.Contains("Amount: \"¥237.00\"", cart);
+        Assert.Equal(1, Cart(phone)[0].quantity);
+
+        app.Do("click ShoppingCarCanvas/CloseBtn");
+        Assert.DoesNotContain("ShoppingCarCanvas", app.Screen());
+        Assert.Equal(3, Cart(phone)[0].quantity);
+    }
+
+    [Fact]
+    public void LeavingTheCartTabSendsPendingChangesAndClosesIt()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M");
+        OpenCart(app);
+        app.Do("click ShoppingItem(Clone)/AddBtn");
+        app.Do("click MyTab");
+        string screen = app.Screen();
+        Assert.DoesNotContain("ShoppingCarCanvas", screen);
+        Assert.Contains("MyOrderBtn", screen);
+        Assert.Equal(2, Cart(phone)[0].quantity);
+        Assert.Contains("Count: \"2\"", OpenCart(app));
+    }
+
+    // ---- J5.7 size or print method ----
+
+    [Fact]
+    public void SizeChangedInTheDialogIsShownAndSavedOnClose()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M", 1);
+        OpenCart(app);
+        app.Do("click ShoppingItem(Clone)/SizeBtn");
+        string dialog = app.Screen();
+        Assert.Contains("M: [x]", dialog);
+        Assert.Contains("CountText: \"2\"", dialog);
+        app.Do("toggle SizePanel/Sizes/XL on");
+        app.Do("click SizePanel/OkBtn");
+        string cart = app.Screen();
+        Assert.DoesNotContain("PayCanvas", cart);
+        Assert.Contains("Size: \"XL号", cart);
+        Assert.Equal("M", Cart(phone)[0].size);
+
+        app.Do("click ShoppingCarCanvas/CloseBtn");
+        Assert.Equal(("XL", 2), (Cart(phone)[0].size, Cart(phone)[0].quantity));
+    }
+
+    // ---- J5.8 delete ----
+
+    [Fact]
+    public void DeletingTheSelectedRowRemovesItFromCartAndServer()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M");
+        AddToCart(app, "XXL");
+        OpenCart(app);
+        app.Do("toggle ShoppingItem(Clone)/Toggle on");
+        Assert.Contains("tip: 删除成功！", app.Do("click Bottom/DeleteBtn"));
+        string cart = app.Screen();
+        Assert.Equal(1, Count(cart, "ShoppingItem(Clone)"));
+        Assert.Contains("Size: \"M号", cart);
+        Assert.DoesNotContain("XXL", cart);
+        Assert.DoesNotContain("Bottom", cart);
+        Assert.DoesNotContain("WaitCanvas", cart);
+        Assert.Equal("M", Assert.Single(Cart(phone)).size);
+    }
+
+    // ---- J5.9 check out ----
+
+    [Fact]
+    public void CheckoutOrdersTheSelectedRowAsUnpaid()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M");
+        AddToCart(app, "S");
+        OpenCart(app);
+        app.Do("toggle ShoppingItem(Clone)/Toggle on");
+        app.Do("click ShoppingItem(Clone)/AddBtn");
+        app.Do("click Bottom/PayBtn");
+        Assert.Equal(2, Cart(phone).Single(c => c.size == "S").quantity);
+        string pay = app.Screen();
+        Assert.Contains("Quantity: \"X2\"", pay);
+        Assert.Contains("共2件商品，小计：<color=#d44932>158</color>", pay);
+        AddAddress(app);
+        Assert.Contains("tip: 请选择正确的支付方式", app.Do("click PayPanel/BuyBtn"));
+        Assert.Empty(Orders(phone));
+
+        app.Do("toggle PayWays/1 on");
+        Assert.Contains("tip: 支付未完成", app.Do("click PayPanel/BuyBtn"));
+        string screen = app.Screen();
+        Assert.Contains("IsPayText: \"待付款\"", screen);
+        Assert.Contains("共2件商品，合计：￥158.00", screen);
+        Order order = Assert.Single(Orders(phone));
+        Assert.Equal((0, 1, "158.00"), (order.whetherPayment, order.modeOfPayment, order.aggregateAmount));
+        Assert.Equal("S", Assert.Single(order.customizationAppIndentSubsidiarySyrevikModels).size);
+        Assert.Equal("M", Assert.Single(Cart(phone)).size);
+    }
+
+    // ---- J5.11 my orders ----
+
+    [Fact]
+    public void MyOrdersShowEachOrderWithTheStatusItsFlagsGive()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        BuyNow(app, false);
+        Shop.State.MarkPaid(Orders(phone)[0].id);
+        string screen = MyOrders(app);
+        Assert.Equal(2, Count(screen, "OrderInfoItem(Clone)"));
+        Assert.Contains("IsPayText: \"待付款\"", screen);
+        Assert.Contains("IsPayText: \"未发货\"", screen);
+        Assert.Equal(1, Count(screen, "OrderInfoShowController.OnClickUrgeBtn"));
+        Assert.Equal(1, Count(screen, "OrderInfoShowController.OnClickPayBtn"));
+        Assert.Contains("SinglePrice: \"¥79.00\"", screen);
+
+        app.Do("click UnpaidTab");
+        string unpaid = app.Screen();
+        Assert.Equal(1, Count(unpaid, "OrderInfoItem(Clone)"));
+        Assert.Contains("待付款", unpaid);
+    }
+
+    // ---- J5.12 track, J5.15 confirm receipt ----
+
+    [Fact]
+    public void ShippedOrderShowsItsTrackingRecords()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        int id = Orders(phone)[0].id;
+        Shop.State.MarkPaid(id);
+        Shop.State.Ship(id, "SF" + id, ("2026-01-02 10:00", "已揽收"), ("2026-01-03 09:00", "派送中"));
+        Assert.Contains("IsPayText: \"已发货\"", MyOrders(app));
+        app.Do("click LogisticsBtn");
+        string track = app.Screen();
+        Assert.Contains("LogisticsInfoCanvas", track);
+        Assert.Contains("SF" + id, track);
+        Assert.Contains("已揽收", track);
+        Assert.Contains("派送中", track);
+    }
+
+    [Fact]
+    public void ConfirmingReceiptCompletesTheOrder()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        int id = Orders(phone)[0].id;
+        Shop.State.MarkPaid(id);
+        Shop.State.Ship(id, "YT" + id);
+        MyOrders(app);
+        Assert.Contains("tip: 确认收货", app.Do("click GetBtn"));
+        string screen = app.Screen();
+        Assert.Contains("IsPayText: \"交易成功\"", screen);
+        Assert.Contains("GotoShowBtn", screen);
+        Assert.Equal(1, Orders(phone)[0].whetherConfirmReceipt);
+    }
+
+    // ---- J5.13 urge ----
+
+    [Fact]
+    public void UrgingAPaidOrderShowsTheReminderTip()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        Shop.State.MarkPaid(Orders(phone)[0].id);
+        MyOrders(app);
+        Assert.Contains("tip: 已催促，请耐心等待", app.Do("click UrgeBtn"));
+    }
+
+    // ---- J5.14 pay an unpaid order ----
+
+    [Fact]
+    public void PayingAnUnpaidOrderAgainLeavesItUnpaid()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        MyOrders(app);
+        Assert.Contains("tip: 支付未完成", app.Do("click OrderInfoItem(Clone)/PayBtn"));
+        string screen = app.Screen();
+        Assert.DoesNotContain("PayCanvas", screen);
+        Assert.Contains("IsPayText: \"待付款\"", screen);
+        Assert.Equal(0, Assert.Single(Orders(phone)).whetherPayment);
+    }
+
+    // ---- J5.16 cancel an unpaid order ----
+
+    [Fact]
+    public void CancellingAnUnpaidOrderAsksFirstThenRemovesIt()
+    {
+        using var app = new App();
+        string phone = UserWithOrder(app);
+        MyOrders(app);
+        app.Do("click OrderInfoItem(Clone)/DeleteBtn");
+        Assert.Contains("TipText: \"确定要取消订单吗？\"", app.Screen());
+        app.Do("click BtnTipsCanvas/CloseBtn");
+        Assert.Contains("OrderInfoItem(Clone)", app.Screen());
+        Assert.Single(Orders(phone));
+
+        app.Do("click OrderInfoItem(Clone)/DeleteBtn");
+        Assert.Contains("tip: 删除成功", app.Do("click BtnTipsCanvas/OkBtn"));
+        Assert.DoesNotContain("OrderInfoItem(Clone)", app.Screen());
+        Assert.Empty(Orders(phone));
     }
 }
