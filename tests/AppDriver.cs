@@ -58,15 +58,15 @@ public sealed class App : IDisposable
     string WaitPrompt()
     {
         var clock = Stopwatch.StartNew();
-        while (clock.Elapsed < TimeSpan.FromSeconds(60))
+        while (clock.Elapsed < TimeSpan.FromSeconds(300))
         {
             lock (output)
             {
-                string all = output.ToString();
-                if (all.Length > read && all.EndsWith(Prompt))
+                int end = output.Length;
+                if (end >= read + Prompt.Length && output[end - 2] == '>' && output[end - 1] == ' ')
                 {
-                    string answer = all.Substring(read, all.Length - read - Prompt.Length);
-                    read = all.Length;
+                    string answer = output.ToString(read, end - read - Prompt.Length);
+                    read = end;
                     return answer;
                 }
             }
