@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ShopServer;
 
 /// <summary>The replacement server, in this process, shared by all tests (each test uses its own user).</summary>
@@ -25,8 +26,6 @@ public sealed class App : IDisposable
 {
     public readonly string Dir;
     readonly Process process;
-    readonly StringBuilder output = new StringBuilder();
-    int read;
 
     public App(string dir = null, string pickerFile = null)
     {
@@ -45,35 +44,31 @@ public sealed class App : IDisposable
         process = Process.Start(info);
         process.ErrorDataReceived += (s, e) => { };
         process.BeginErrorReadLine();
-        new Thread(() =>
-        {
-            var buf = new char[4096];
-            int n;
-            while ((n = process.StandardOutput.Read(buf, 0, buf.Length)) > 0)
-                lock (output) output.Append(buf, 0, n);
-        }) { IsBackground = true }.Start();
         WaitPrompt();
     }
 
+    /// <summary>Reads what the host prints up to its next prompt ("> " at the start of a line).</summary>
     string WaitPrompt()
     {
-        var clock = Stopwatch.StartNew();
-        while (clock.Elapsed < TimeSpan.FromSeconds(300))
+        var answer = new StringBuilder();
+        var reading = Task.Run(() =>
         {
-            lock (output)
+            int c;
+            while ((c = process.StandardOutput.Read()) >= 0)
             {
-                int end = output.Length;
-                if (end >= read + Prompt.Length && output[end - 2] == '>' && output[end - 1] == ' ')
-                {
-                    string answer = output.ToString(read, end - read - Prompt.Length);
-                    read = end;
-                    return answer;
-                }
+                answer.Append((char)c);
+                int n = answer.Length;
+                if (n >= 2 && answer[n - 2] == '>' && answer[n - 1] == ' ' && (n == 2 || answer[n - 3] == '\n')) return true;
             }
-            if (process.HasExited) throw new InvalidOperationException("host exited: " + output);
-            Thread.Sleep(10);
+            return false;
+        });
+        if (!reading.Wait(TimeSpan.FromSeconds(300)))
+        {
+            string log = Log;
+            throw new TimeoutException("no prompt from host: " + answer + "\nlog: " + log.Substring(Math.Max(0, log.Length - 3000)));
         }
-        throw new TimeoutException("no prompt from host: " + output.ToString().Substring(read));
+        if (!reading.Result) throw new InvalidOperationException("host exited: " + answer);
+        return answer.ToString(0, answer.Length - Prompt.Length);
     }
 
     public const string Prompt = "> ";
