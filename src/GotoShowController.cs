@@ -94,9 +94,9 @@ public class GotoShowController : MonoBehaviour
             GameObject LookPicture = UIManager.Instance.OpenUI(GlobalConstant.UIName.LookPicture);
             LookPictureController LPC = LookPicture.GetComponent<LookPictureController>();
             LPC.picList = picList;
-            // The viewer opens at this thumbnail's current sibling index, read on each click, so
-            // it follows earlier deletions.
-            LPC.index = CheckBtn.transform.GetSiblingIndex();
+            // The viewer opens at this photo's place in picList, read on each click, so it
+            // follows earlier deletions (picList also holds the AddList screenshots).
+            LPC.index = picList.IndexOf(texture);
         });
 
         Button deleteBtn = rimg.transform.GetChild(0).GetComponent<Button>();
@@ -105,11 +105,11 @@ public class GotoShowController : MonoBehaviour
         {
             deleteBtn.onClick.AddListener(() =>
             {
-                Debug.LogError(imgList.Count + "    " + deleteBtn.transform.parent.GetSiblingIndex());
-                // The sibling index serves as the list index for both lists; imgList, picList and
-                // the thumbnail order must stay aligned for this to remove the matching photo.
-                imgList.RemoveAt(deleteBtn.transform.parent.GetSiblingIndex());
-                picList.RemoveAt(deleteBtn.transform.parent.GetSiblingIndex());
+                // The photo's place in picList is its place in imgList too (both lists grow
+                // together, AddList screenshots included).
+                int i = picList.IndexOf(texture);
+                imgList.RemoveAt(i);
+                picList.RemoveAt(i);
                 Destroy(rimg.gameObject);
                 AddImgeBtn.gameObject.SetActive(true);
             });

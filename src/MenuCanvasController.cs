@@ -91,6 +91,8 @@ public class MenuCanvasController : MonoBehaviour
     /// </summary>
     private void CallBackAgain()
     {
+        // The show feed also opens outside its tab (after posting a show); its back button closes it.
+        UIManager.Instance.CloseUI(GlobalConstant.UIName.BuyShowCanvas);
         BtnType back = lastBtn == BtnType.None ? BtnType.Main : lastBtn;
         lastBtn = BtnType.Main;
         switch (back)
