@@ -64,9 +64,6 @@ namespace UnityEngine
         /// <summary>Key pressed during the next frame: GetKeyDown/GetKey true for that frame, GetKeyUp the frame after.</summary>
         public static void PressKeys(params KeyCode[] keys) { Input.Press(keys); }
 
-        /// <summary>Axis values that Input.GetAxis answers until changed.</summary>
-        public static void SetAxis(string axis, float value) { Input.s_Axes[axis] = value; }
-
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: keys pressed and axes set by the host (EngineHost.PressKeys / SetAxis).
+// Stand-in for UnityEngine.Input: keys pressed by the host (EngineHost.PressKeys); the arrow keys drive the axes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +8,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Pending = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         internal static void Press(KeyCode[] keys) { lock (s_Pending) foreach (KeyCode k in keys) s_Pending.Add(k); }
 
@@ -25,16 +24,13 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
 
+        /// <summary>Unity's default input settings: the arrow keys drive Horizontal and Vertical.</summary>
         public static float GetAxis(string axisName)
         {
-            float v;
-            // Unity's default input settings: the arrow keys drive Horizontal and Vertical.
-            if (axisName == "Horizontal" && (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.LeftArrow))) return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
-            if (axisName == "Vertical" && (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.DownArrow))) return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
-            return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
+            if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+            if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
+            return 0f;
         }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
     }
 
     public enum KeyCode
