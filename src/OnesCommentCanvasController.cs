@@ -200,7 +200,7 @@ public class OnesCommentCanvasController : MonoBehaviour {
   private void OnClickPlayerCommentComment(params object[] obj) {
 
     replyData = obj[0] as CommentCommentData;
-    string placeHoder = string.Format("回复  {0}", replyData.toUserModel.nickname);
+    string placeHoder = string.Format("回复  {0}", replyData.userModel.nickname);
     iscommentComment = false;
     OpenCommentUI(placeHoder);
   }
@@ -232,7 +232,7 @@ public class OnesCommentCanvasController : MonoBehaviour {
     // Only replies carry the target reply id and its recipient.
     if (type == 1) {
       formData.AddField("buyersShowCommentCommentId", replyData.id);
-      formData.AddField("toUserId", replyData.toUserId);
+      formData.AddField("toUserId", replyData.userId);
     }
     formData.AddField("showUserId", infoData.userId);
     formData.AddField("comment", commetnInput.text);
@@ -266,9 +266,8 @@ public class OnesCommentCanvasController : MonoBehaviour {
       var commentCommentData = new CommentCommentData();
       commentCommentData = m_Comment.result;
       commentCommentData.userModel = LoginController.userServerLoginData.result.user;
-      // replyData stays set from the last reply tap, so a later plain comment still gets that
-      // target user.
-      commentCommentData.toUserModel = replyData != null ? replyData.toUserModel : null;
+      // Only a reply to a reply names its target: the author of the reply answered.
+      commentCommentData.toUserModel = type == 1 ? replyData.userModel : null;
       comment.SetInfo(commentCommentData);
       commetnInput.text = string.Empty;
       // Lets the list row for this comment raise its reply count.

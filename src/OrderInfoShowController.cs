@@ -39,7 +39,7 @@ public class OrderInfoShowController : MonoBehaviour
     public void SetOrderInfo(OrderInfo orderInfo)
     {
         // All state buttons are hidden first, so a reused card shows only the buttons for the new
-        // state. deleteBtn is not reset here.
+        // state. deleteBtn is hidden in the prefab; only an unpaid order shows it.
         SeTBtnsActive();
         info = orderInfo;
         if (orderInfo != null)

@@ -223,6 +223,7 @@ public class ShoppingItemController : MonoBehaviour
         formData.AddField("id", itemInfoData.id);
         formData.AddField("quantity", itemInfoData.quantity);
         formData.AddField("size", itemInfoData.size);
+        formData.AddField("chartletWay", itemInfoData.chartletWay);
 
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.UpdateShoppingCarInfo, formData);
         // The wait screen stays up until RemoveChangeList finds no pending changes and closes it.

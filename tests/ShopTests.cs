@@ -246,6 +246,11 @@ public class ShopTests
         using var app = new App();
         string phone = app.SignIn();
         Design(app);
+        // A sticker, so that the dialog offers the print method.
+        app.Do("click StickerBtn");
+        app.Do("click ClothItemPictureButton(Clone)");
+        app.Do("click StickerMenuContent/MenuButton(Clone)#2");
+        app.Do("click PatternContent3/StickerPictureButton(Clone)#1");
         AddToCart(app, "M", 1);
         OpenCart(app);
         app.Do("click ShoppingItem(Clone)/SizeBtn");
@@ -253,14 +258,16 @@ public class ShopTests
         Assert.Contains("M: [x]", dialog);
         Assert.Contains("CountText: \"2\"", dialog);
         app.Do("toggle SizePanel/Sizes/XL on");
+        app.Do("toggle PrintWays/1 on");
         app.Do("click SizePanel/OkBtn");
         string cart = app.Screen();
         Assert.DoesNotContain("PayCanvas", cart);
-        Assert.Contains("Size: \"XL号", cart);
+        Assert.Contains("Size: \"XL号  胶版印刷", cart);
         Assert.Equal("M", Cart(phone)[0].size);
 
         app.Do("click ShoppingCarCanvas/CloseBtn");
-        Assert.Equal(("XL", 2), (Cart(phone)[0].size, Cart(phone)[0].quantity));
+        Assert.Equal(("XL", 2, 1), (Cart(phone)[0].size, Cart(phone)[0].quantity, Cart(phone)[0].chartletWay));
+        Assert.Contains("Size: \"XL号  胶版印刷", OpenCart(app));
     }
 
     // ---- J5.8 delete ----
@@ -333,6 +340,7 @@ public class ShopTests
         Assert.Contains("IsPayText: \"未发货\"", screen);
         Assert.Equal(1, Count(screen, "OrderInfoShowController.OnClickUrgeBtn"));
         Assert.Equal(1, Count(screen, "OrderInfoShowController.OnClickPayBtn"));
+        Assert.Equal(1, Count(screen, "OrderInfoShowController.OnClickDelete"));
         Assert.Contains("SinglePrice: \"¥79.00\"", screen);
 
         app.Do("click UnpaidTab");

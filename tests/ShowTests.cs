@@ -327,8 +327,8 @@ public class ShowTests
         using var app = new App();
         var (me, show) = SignInWithShow(app, "楼中楼");
         U b = NewUser();
-        int comment = Comment(b, show, "真漂亮");
-        int reply = Reply(b, comment, "我先回");
+        int comment = Comment(me, show, "真漂亮");
+        int reply = Reply(b, comment, "我先回");  // addressed to me
         app.Do("click ShowTab");
         app.Do("click 0/CommentBtn");
         app.Do("click Replies/CommentCount");
@@ -346,6 +346,7 @@ public class ShowTests
         Assert.Matches("(?s)CommentRow\\(Clone\\).*PraiseCount: \"1\"", Canvas(screen, "OnesShowCanvas"));
 
         app.Do("click CommentCommentRow(Clone)/ReplyBtn");
+        Assert.Contains("Placeholder: \"回复  " + b.Nick + "\"", Canvas(app.Screen(), "OnesCommentCanvas"));
         app.Do("type CommentInput 回复回复");
         app.Do("click OnesCommentCanvas/CommentPanel/SendBtn");
         app.Do("click Header/CommentBtn");

@@ -231,13 +231,14 @@ public sealed class ShopServerApp
             var u = r.User;
             return st.Cart.Where(c => c.userId == u.id).OrderByDescending(c => c.id).Select(st.CartView).ToList();
         });
-        // token, userId, id, quantity, size
+        // token, userId, id, quantity, size, chartletWay
         P("/customizationAppShoppingCartSyrevik/update", Empty, r =>
         {
             var c = CartRow(r);
             if (r.I("quantity") < 1) throw new Fail(1, "数量错误");
             c.quantity = r.I("quantity");
             c.size = r.S("size");
+            if (r.Has("chartletWay")) c.chartletWay = r.I("chartletWay");
             return st.CartView(c);
         });
         // token, userId, id
