@@ -79,11 +79,16 @@ public class MenuCanvasController : MonoBehaviour
         }
     }
 
-    //我的: SceneController asks for a login if needed and opens MyCenterCanvas.
+    //我的: SceneController asks for a login if needed and opens MyCenterCanvas, under my designs when they are open.
     public void OnClickMyBtn()
     {
         SetCurrentBtn(BtnType.My);
         ObserverNotificationCenter.Instance.PostNotify("OnclickCenterBtn");
+        GameObject designs = UIManager.Instance.GetUI(GlobalConstant.UIName.DesignManagerCanvas);
+        if (designs != null)
+        {
+            designs.transform.SetAsLastSibling();
+        }
     }
 
     /// <summary>
@@ -137,6 +142,7 @@ public class MenuCanvasController : MonoBehaviour
                     break;
                 case BtnType.My:
                     UIManager.Instance.CloseUI(GlobalConstant.UIName.MyCenterCanvas);
+                    UIManager.Instance.CloseUI(GlobalConstant.UIName.DesignManagerCanvas);
                     break;
             }
             if (currentBtn != BtnType.None)

@@ -542,6 +542,7 @@ public class SceneController : MonoBehaviour
             AppLocalData.currCategoryId = AppLocalData.designData[designID].idCategory;
             AppLocalData.currModelId = AppLocalData.designData[designID].idModel;
             AppLocalData.currClothItemId = 0;
+            AppLocalData.currClothType = (ClothType)AppLocalData.designData[designID].clothType;
             SetActiveDCenterCanvas(false);
 
             ZhuCanvas.SetActive(false);
@@ -556,6 +557,7 @@ public class SceneController : MonoBehaviour
             AppLocalData.currCategoryId = AppLocalData.designData[designID].idCategory;
             AppLocalData.currModelId = AppLocalData.designData[designID].idModel;
             AppLocalData.currClothItemId = 0;
+            AppLocalData.currClothType = (ClothType)AppLocalData.designData[designID].clothType;
             modelsManager.LoadDesign(AppLocalData.currDesignId);
             SetActiveDCenterCanvas(false);
             SetActivePreviewCanvas(true);
@@ -734,6 +736,9 @@ public class SceneController : MonoBehaviour
             {
                 isMagazining = true;
                 LoadMagazineBackground();
+                // The page's model picture: the model shot before LoadMainMenu hides it.
+                TakeScreenShot("magazineModel", AppLocalData.modelMagazineImgName);
+                ResourcesHelper.AddUserTexture("magazineModel", ScreenShot.LastScreenShot);
                 LoadMainMenu(true);
                 LoadMagazineModelImage();
                 LoadMagazineModelTextures();

@@ -80,6 +80,10 @@ public class DesignTests
     public void TilingSliderRetilesFabric()
     {
         using var app = NewDesign();
+        Assert.Contains("TilingSlider: [slider 2]", app.Screen());
+        app.Do("call TilingSlider Slider set_value 0");
+        app.Do("click SaveBtn");
+        Assert.DoesNotContain("Infinity", Designs(app));
         app.Do("call TilingSlider Slider set_value 0.5");
         Assert.Contains("[slider 0.5]", app.Screen());
         app.Do("click SaveBtn");
@@ -100,7 +104,8 @@ public class DesignTests
             Assert.Contains("\"fml0_TShirt_2\"", json);
             Assert.Contains("\"zhuti1\"", json);
             preview = json.Split("\"previewName\": \"")[1].Split('"')[0];
-            Assert.True(File.Exists(Path.Combine(dir, "persistent", "designSreenShot", preview + ".png")));
+            // An RGB PNG (colour type 2), as Unity writes an RGB24 shot.
+            Assert.Equal(2, File.ReadAllBytes(Path.Combine(dir, "persistent", "designSreenShot", preview + ".png"))[25]);
         }
         using (var again = new App(dir))
         {
@@ -158,10 +163,18 @@ public class DesignTests
     public void MyDesignsReopenAndDeleteWithConfirmation()
     {
         using var app = NewDesign();
+        app.SignIn();
         app.Do("click UserFabricButton(Clone)#1");
         app.Do("click SaveBtn");
         app.Do("click " + View + "/CloseBtn");
-        Assert.Contains("DesignItem(Clone)", app.Screen());
+        // My designs shows over the centre, and lists a second design saved after 首页.
+        Assert.Matches("\n  MyCenterCanvas\n[\\s\\S]*\n  DesignManagerCanvas\n", app.Screen());
+        app.Do("click MainTab");
+        app.Do("call SceneController SceneController OnClickClothBtn 0");
+        app.Do("click Card0");
+        app.Do("click SaveBtn");
+        app.Do("click " + View + "/CloseBtn");
+        Assert.Equal(2, app.Screen().Split("DesignItem(Clone)").Length - 1);
         app.Do("click EditBtn");
         Assert.Contains(View, app.Screen());
         Assert.Contains("\"textures\":[\"fml0_TShirt_2\"", Model(app));
@@ -169,9 +182,9 @@ public class DesignTests
         app.Do("click DeleteBtn");
         Assert.Contains("确定要删除这个设计吗？", app.Screen());
         app.Do("click BtnTipsCanvas/OkBtn");
-        Assert.DoesNotContain("DesignItem(Clone)", app.Screen());
+        Assert.Single(app.Screen().Split("DesignItem(Clone)").Skip(1));
         Assert.Contains("\"active\": false", Designs(app));
-        Assert.Empty(Directory.GetFiles(Path.Combine(app.Dir, "persistent", "designSreenShot")));
+        Assert.Single(Directory.GetFiles(Path.Combine(app.Dir, "persistent", "designSreenShot")));
     }
 
     [Fact] // J4.12b
@@ -181,14 +194,23 @@ public class DesignTests
         app.Do("click SaveBtn");
         app.Do("click " + View + "/CloseBtn");
         app.Do("click DesignManagerCanvas/CloseBtn");
-        app.Do("call SceneController SceneController SetActiveDCenterCanvas true");
+        // After a pillow, the T-shirt design re-opened from the centre offers T-shirt fabrics.
+        app.Do("call SceneController SceneController OnClickClothBtn 3");
+        app.Do("click Card0");
+        app.Do("click " + View + "/CloseBtn");
+        app.Do("click DCenterBtn");
+        app.Do("click EditBttn");
+        Assert.Contains("FabricImg: (raw fml0_TShirt_1)", app.Screen());
+        app.Do("click " + View + "/CloseBtn");
+        app.Do("click DesignManagerCanvas/CloseBtn");
+        app.Do("click DCenterBtn");
         string screen = app.Screen();
         Assert.Contains("DCenterPreview(Clone)", screen);
         Assert.Contains("DesignInfo: \"定制T恤\"", screen);
         Assert.Contains("price: \"¥79\"", screen);
         app.Do("call SceneController SceneController OnPreviewClick 0");
         Assert.StartsWith("ok", app.Do("call PreviewCanvas Transform get_childCount"));
-        Assert.DoesNotContain("DCenterCanvas", app.Screen());
+        Assert.DoesNotContain("\n  DCenterCanvas\n", app.Screen());
         app.Do("call SceneController SceneController OnClickReturnDesign");
         app.Do("call SceneController SceneController SetActiveDCenterCanvas true");
         app.Do("click DCenterCanvas/DeleteModeBtn");
@@ -201,6 +223,7 @@ public class DesignTests
     public void LightSliderSetsLightIntensity()
     {
         using var app = new App();
+        Assert.Contains("LightSlider: [slider 1]", app.Screen());
         app.Do("call LightSlider Slider set_value 0.5");
         Assert.Equal("ok: 0.5", app.Do("call \"Directional Light\" Light get_intensity").Trim());
     }
@@ -216,6 +239,8 @@ public class DesignTests
         Assert.Contains("MagazineCanvas", screen);
         Assert.Contains("Image: (raw magazine2)", screen);
         Assert.Contains("Fabric: (raw fml0_TShirt_2)", screen);
+        // The model's picture on the page and on the copy the export shoots.
+        Assert.Equal(2, screen.Split("ModelImage: (raw modelMagazineImgName)").Length - 1);
         app.Do("click MagazineBGButton(Clone)#1");
         Assert.Contains("MagazineBG: (raw magazine2)", app.Screen());
         app.Do("call SizeSlider Slider set_value 0.5");
@@ -280,6 +305,8 @@ public class DesignTests
         using var app = new App();
         app.Do("click BackgroundBtn");
         Assert.Contains("Text: \"bg1\"", app.Screen());
+        app.Do("click BackgroundManagerView/MainPanel/SaveBtn");
+        Assert.DoesNotContain("NullReferenceException", app.Log);
         app.Do("pick " + RedPng(app));
         app.Do("click AddImageBtn");
         app.Do("type ImageName mybg");

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.ImageConversion: PNG/JPG encoding and LoadImage on Texture2D (StbImageSharp / StbImageWriteSharp).
 using System;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,8 +10,11 @@ namespace UnityEngine
         public static byte[] EncodeToPNG(this Texture2D tex)
         {
             var ms = new MemoryStream();
-            new StbImageWriteSharp.ImageWriter().WritePng(Flip(tex.pixels, tex.width, tex.height), tex.width, tex.height,
-                StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+            // As Unity: an RGB24 texture is written as RGB, without its (unused) alpha.
+            bool rgb = tex.format == TextureFormat.RGB24;
+            byte[] data = Flip(tex.pixels, tex.width, tex.height);
+            new StbImageWriteSharp.ImageWriter().WritePng(rgb ? data.Where((b, i) => i % 4 != 3).ToArray() : data, tex.width, tex.height,
+                rgb ? StbImageWriteSharp.ColorComponents.RedGreenBlue : StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
             return ms.ToArray();
         }
 
