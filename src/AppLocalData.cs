@@ -1031,7 +1031,7 @@ public class AppLocalData:MonoBehaviour
     {
         PlayerPrefs.SetString("currBackground", currBackground);
 
-        PlayerPrefs.SetInt("saveUserLogin", 1);
+        PlayerPrefs.SetInt("saveUserLogin", saveUserLogin ? 1 : 0);
         PlayerPrefs.SetString("userLoginName", userLoginName);
         PlayerPrefs.SetString("userLoginPass", userLoginPass);
 

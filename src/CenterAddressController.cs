@@ -95,7 +95,7 @@ public class CenterAddressController : MonoBehaviour {
             provincesBtn.GetComponentInChildren<Text>().text = AppLocalData.provinceList[tmepProvinceIndex];
             if (type == 2)
             {
-                citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]][cityIndex];
+                citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]][tmepProvinceIndex == provinceIndex ? cityIndex : 0];
             }
             // Setting isOn here runs before the new listener is attached, so preselecting an item
             // does not trigger a selection.

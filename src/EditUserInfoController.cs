@@ -88,6 +88,7 @@ public class EditUserInfoController : MonoBehaviour {
     /// </summary>
     public void OnClickChangeLoginBtn() {
         LoginController.Instance.SetLoginPanelActive(string.Empty);
+        UIManager.Instance.CloseUI(GlobalConstant.UIName.EditUserInfoCanvas);
     }
     /// <summary>
     /// 退出app

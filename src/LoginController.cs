@@ -84,6 +84,7 @@ public class LoginController : MonoBehaviour
     {
         toggleSavePass.isOn = AppLocalData.saveUserLogin;
         userField.text = AppLocalData.userLoginName;
+        passwdField.text = AppLocalData.userLoginPass;
         EndWriteUserField(userField.text);
 
         // These indices must match the mapping in OnLanguageChange.

@@ -101,6 +101,7 @@ public class AccountTests
         string screen = app.Screen();
         Assert.Contains("LoginPanel", screen);
         Assert.Contains("ErrorText: \"注册成功,请登录吧\"", screen);
+        Assert.Contains("[button -> LoginController.OnCloseBtn", screen);
         Assert.Equal("secret1", UserOf(phone).password);
     }
 
@@ -124,6 +125,7 @@ public class AccountTests
         app.Do("type NewPasswordReField newpass");
         app.Do("click OkBtn");
         Assert.Contains("ErrorText: \"注册成功,请登录吧\"", app.Screen());
+        Assert.Contains("[button -> LoginController.OnCloseBtn", app.Screen());
         Assert.Equal("newpass", UserOf(phone).password);
         app.Do("type PasswdField newpass");
         app.Do("click LoginBtn");
@@ -141,11 +143,17 @@ public class AccountTests
             first.Do("toggle SavePassToggle on");
             phone = first.SignIn();
         }
-        using var app = new App(dir);
-        string screen = app.Screen();
-        Assert.Contains("UserField: (image) [input \"" + phone + "\"]", screen);
-        Assert.Contains("PasswdField: (image) [input \"\"]", screen);
-        Assert.Contains("SavePassToggle: [x]", screen);
+        using (var app = new App(dir))
+        {
+            string screen = app.Screen();
+            Assert.Contains("UserField: (image) [input \"" + phone + "\"]", screen);
+            Assert.Contains("PasswdField: (image) [input \"secret1\"]", screen);
+            Assert.Contains("SavePassToggle: [x]", screen);
+            app.Do("toggle SavePassToggle off");
+            app.Do("click LoginBtn");
+        }
+        using var again = new App(dir);
+        Assert.Contains("SavePassToggle: [ ]", again.Screen());
     }
 
     [Fact]
@@ -193,6 +201,8 @@ public class AccountTests
     public void CloseLoginPanel()
     {
         using var app = new App();
+        app.Do("click RegisterBtn");
+        app.Do("click BackBtn");
         app.Do("click LoginCanvas/CloseBtn");
         string screen = app.Screen();
         Assert.DoesNotContain("LoginCanvas", screen);
@@ -215,8 +225,6 @@ public class AccountTests
         Assert.Contains("ErrorText: \"账号或密码错误\"", app.Screen());
         // The failed login logs out: the My tab asks for a login again.
         app.Do("click LoginCanvas/CloseBtn");
-        app.Do("click EditUserInfoCanvas/CloseBtn");
-        app.Do("click MyCenterCanvas/CloseBtn");
         app.Do("click MyTab");
         string screen = app.Screen();
         Assert.Contains("LoginCanvas", screen);
@@ -316,14 +324,19 @@ public class AccountTests
     public void SwitchAccountCloseAndExit()
     {
         using var app = new App();
-        OpenProfile(app);
+        string first = OpenProfile(app);
         app.Do("click ChangeLoginBtn");
         Assert.Contains("LoginCanvas", app.Screen());
         app.Do("click LoginCanvas/CloseBtn");
-        app.Do("click EditUserInfoCanvas/CloseBtn");
+        Assert.DoesNotContain("EditUserInfoCanvas", app.Screen());
+        app.Do("click MyTab");
+        app.Do("click EditUserInfoBtn");
+        app.Do("click ChangeLoginBtn");
+        app.Do("frames 1800");   // the code button's cooldown
+        string second = app.SignIn();
         string screen = app.Screen();
-        Assert.Contains("MyCenterCanvas", screen);
-        Assert.DoesNotContain("EditUserInfoCanvas", screen);
+        Assert.DoesNotContain(first, screen);
+        Assert.Contains("PhoneText: \"" + second + "\"", screen);
         app.Do("click EditUserInfoBtn");
         Assert.Throws<InvalidOperationException>(() => app.Do("click ExitBtn"));
     }
@@ -356,8 +369,8 @@ public class AccountTests
             app.Do("click RegionBtn");
             app.Do("toggle CityList/Content/3 on");
             Assert.Contains("Label: \"深圳市\"", app.Screen());
-            app.Do("toggle CityList/Content/2 on");
-            Assert.Contains("CityInfo: \"广东省  深圳市\"", app.Screen());
+            app.Do("toggle CityList/Content/4 on");
+            Assert.Contains("CityInfo: \"广东省  佛山市\"", app.Screen());
             app.Do("type EditAddressCanvas/EditPanel/PhoneField 13800000000");
             app.Do("type AddressField 人民路1号");
             app.Do("click EditAddressCanvas/EditPanel/SaveBtn");
