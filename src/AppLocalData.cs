@@ -661,7 +661,9 @@ public class AppLocalData:MonoBehaviour
 
     void loadPersonalInformationData()
     {
-        string filePath = Path.Combine(Application.streamingAssetsPath, personalInformationTxt);
+        // The saved copy if there is one, else the bundled default.
+        string filePath = PathForFile(personalInformationTxt, "Json");
+        if (!File.Exists(filePath)) filePath = Path.Combine(Application.streamingAssetsPath, personalInformationTxt);
         string tempData = string.Empty;
 
         if (Application.platform == RuntimePlatform.Android)
@@ -690,7 +692,7 @@ public class AppLocalData:MonoBehaviour
     /// </summary>
      public static void SavePersonalInfomation()
     {
-        string filePath = Path.Combine(Application.streamingAssetsPath, personalInformationTxt);
+        string filePath = PathForFile(personalInformationTxt, "Json");
         personalInfoData.infoList.Clear();
 
         foreach (KeyValuePair<string, personalInfoData> item in personalInfoDic)
@@ -905,6 +907,8 @@ public class AppLocalData:MonoBehaviour
 
         if (webRequest.isNetworkError || webRequest.isHttpError)
         {
+            // Dropped, so the retry's GetModelInfo asks for it again.
+            modelInfoDic.Remove(modelID);
             UIManager.Instance.OpenBtnTips("网络断开连接！", delegate
             {
                 GetModelInfo();
