@@ -188,7 +188,9 @@ public class LoginController : MonoBehaviour
 
     public void LoginMainView()
     {
-        sceneLoadingOperation.allowSceneActivation = true;
+        // Only a scene load in progress can be let through.
+        if (sceneLoadingOperation != null)
+            sceneLoadingOperation.allowSceneActivation = true;
     }
 
     public void OnLogin()
@@ -349,6 +351,7 @@ public class LoginController : MonoBehaviour
                 userServerLoginData = null;
             }
         }
+        webRequest.Dispose();
     }
 
     private IEnumerator SendPhoneToServer(string phone)
@@ -387,6 +390,7 @@ public class LoginController : MonoBehaviour
                 sendCodeWaitBttn.SetActive(true);
             }
         }
+        webRequest.Dispose();
     }
 
     private IEnumerator RegisterToServer(string phone, string password, string code)
@@ -428,6 +432,7 @@ public class LoginController : MonoBehaviour
                 }
             }
         }
+        webRequest.Dispose();
     }
 
     public void OnPasswordEditChange(string value)
@@ -493,6 +498,12 @@ public class LoginController : MonoBehaviour
         // so the URL key never points to a missing write.
         WWW www = new WWW(userServerLoginData.result.user.headPhoto);
         yield return www;
+        // A failed download caches nothing, so the next login tries again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            SetMyCenterInfo();
+            yield break;
+        }
 
         Texture2D tex2D = www.texture;
         byte[] bytes = tex2D.EncodeToPNG();
@@ -561,6 +572,7 @@ public class LoginController : MonoBehaviour
                 }
             }
         }
+        webRequest.Dispose();
     }
 
     public void EndWriteUserField(string value)

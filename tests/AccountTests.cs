@@ -207,6 +207,29 @@ public class AccountTests
         string screen = app.Screen();
         Assert.DoesNotContain("LoginCanvas", screen);
         Assert.Contains("MainTab: (image) [button -> MenuCanvasController.OnClickMainBtn] [x]", screen);
+        // No scene load is waiting: letting it through does nothing.
+        Assert.Equal("ok", app.Do("call LoginController LoginController LoginMainView").Trim());
+    }
+
+    [Fact]
+    public void FailedHeadDownloadIsTriedAgain()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        UserOf(phone).headPhoto = Shop.App.BaseUrl + "/file/late" + phone + ".png";
+        for (int i = 0; i < 2; i++)
+        {
+            app.Do("click MyTab");
+            app.Do("click EditUserInfoBtn");
+            app.Do("click ChangeLoginBtn");
+            app.Do("type UserField " + phone);
+            app.Do("type PasswdField secret1");
+            app.Do("click LoginBtn");
+            Assert.DoesNotContain("LoginCanvas", app.Screen());
+            // Nothing is cached from the missing picture; once it is there, the next login fetches it.
+            Assert.Equal(i == 1, File.Exists(Path.Combine(app.Dir, "Work", "picture" + phone + ".png")));
+            Shop.State.AddFile("late" + phone + ".png", File.ReadAllBytes(Picture()));
+        }
     }
 
     [Fact]
@@ -442,9 +465,18 @@ public class AccountTests
             string screen = app.Screen();
             Assert.Contains("PersonalInfoText: \"喜欢设计衣服\"", screen);
             Assert.DoesNotContain("InfoInput", screen);
-            Assert.Matches("\"id\": \"" + phone + "\",[^}]*\"content\": \"喜欢设计衣服\"", File.ReadAllText(file));
+            // Saved among the app's own files; the bundled default stays as it was.
+            Assert.Matches("\"id\": \"" + phone + "\",[^}]*\"content\": \"喜欢设计衣服\"", File.ReadAllText(Path.Combine(app.Dir, "Json", "infoList.json")));
+            Assert.Equal(before, File.ReadAllText(file));
             app.Do("click CloseInfoBtn");
             Assert.DoesNotContain("PersonalInfoText", app.Screen());
+            app.Dispose();
+            using var again = new App(app.Dir);
+            again.Do("type UserField " + phone);
+            again.Do("type PasswdField secret1");
+            again.Do("click LoginBtn");
+            again.Do("click PCenterBtn");
+            Assert.Contains("PersonalInfoText: \"喜欢设计衣服\"", again.Screen());
         }
         finally
         {

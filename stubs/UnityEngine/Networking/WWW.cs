@@ -37,6 +37,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Null, or the failure of a finished transfer (an HTTP error status too).</summary>
+        public string error { get { return isDone ? m_Transfer.error : null; } }
+
         public void Dispose() { }
     }
 }
