@@ -156,6 +156,7 @@ public class EditUserInfoController : MonoBehaviour {
                 UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
             }
         }
+        webRequest.Dispose();
     }
     #endregion
 
@@ -191,6 +192,7 @@ public class EditUserInfoController : MonoBehaviour {
             headImg.texture = t;
             editHeadImg.texture = t;
         }
+        webRequest.Dispose();
     }
     #endregion
 
@@ -228,6 +230,7 @@ public class EditUserInfoController : MonoBehaviour {
             // Hides the edit panel holding the input after a successful save.
             nickNameInput.transform.parent.gameObject.SetActive(false);
         }
+        webRequest.Dispose();
     }
     #endregion
 
@@ -251,6 +254,7 @@ public class EditUserInfoController : MonoBehaviour {
             UIManager.Instance.OpenTipsUI("修改成功！");
             newPassword.transform.parent.gameObject.SetActive(false);
         }
+        webRequest.Dispose();
     }
     #endregion
     public void CloseUI() {

@@ -93,11 +93,16 @@ public class FeedbackCanvasController : MonoBehaviour
                 JsonUtility.FromJsonOverwrite(data, result);
                 if (result.status == 0) {
                     StartCoroutine(SaveFeedBack(result.result));
+                } else {
+                    UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
+                    UIManager.Instance.OpenTipsUI(result.e_msg);
                 }
 
+            } else {
+                UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
             }
         }
-
+        webRequest.Dispose();
     }
     void AgainSaveFeedBack() {
         StartCoroutine(SaveFeedBack(AphotoUrl));
@@ -142,7 +147,7 @@ public class FeedbackCanvasController : MonoBehaviour
 
             }
         }
-
+        webRequest.Dispose();
     }
 
     public void OnClickCloseBtn() {

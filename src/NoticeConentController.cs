@@ -119,11 +119,16 @@ public class NoticeConentController : MonoBehaviour
             {//逻辑：0成功 -1登录失败或已过期 1无法请求
                 CreateInfo(data.result);//创建通知信息
                 yield return null;
-                // isWait is cleared only on status 0, so a failed or non-200 response leaves
-                // paging blocked.
                 isWait = false;
             }
+            else
+            {
+                // A refused page is reported and paging stays open for the next scroll.
+                isWait = false;
+                UIManager.Instance.OpenTipsUI(data.msg);
+            }
         }
+        webRequest.Dispose();
     }
 
     public void OnClickCloseBtn()

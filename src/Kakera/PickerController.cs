@@ -62,7 +62,8 @@ namespace Kakera
 			ofn.initialDir = Application.dataPath;//默认路径
 			ofn.title = "Open Project";
 			ofn.defExt = "JPG";//显示文件的类型
-			ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;//OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST| OFN_ALLOWMULTISELECT|OFN_NOCHANGEDIR
+			// One file only: with several, the buffer would start with the folder alone.
+			ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008;//OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
 			if (WindowDll.GetOpenFileName(ofn))
 			{
 				// After a successful call, ofn.file holds the chosen path.
