@@ -86,7 +86,12 @@ public class BgManagerController : ViewController
     private void LoadPersonalBG()
     {
         if (personalBGContent != null)
+        {
+            // Rebuilt after each save, so the old buttons go first.
+            foreach (Transform child in personalBGContent.transform)
+                Destroy(child.gameObject);
             InstantiateBttn(personalBGContent, AppLocalData.userBackgroundSavePath);
+        }
     }
 
     private void OnBackgroundImageClick(Texture2D bgImage)
@@ -189,7 +194,8 @@ public class BgManagerController : ViewController
         if (input.gameObject.activeSelf)
         {
             // The texture must be a readable Texture2D for the cast and EncodeToPNG to succeed.
-            Texture2D aImage = (Texture2D)input.texture;
+            // Each save caches a copy of its own, as the picture stays for the next save.
+            Texture2D aImage = Instantiate((Texture2D)input.texture);
             // The name is set before caching because the list buttons use the texture name as
             // their label.
             aImage.name = afilename;

@@ -37,13 +37,13 @@ public class ChooseClothesController : ViewController {
 	{
 		//对于左侧更新.
 		UnSelectLeftMenuImage();
+		// Set before the list, so its default first selection replaces the stored model id.
+		currCategory = AppLocalData.currCategoryId;
+		currModelId = AppLocalData.currModelId;
 		LoadCategoryModelImagesBttn (AppLocalData.currCategoryId);
 		// currCategoryId indexes the menu arrays, so it must be less than their lengths.
 		leftMenuImageSelected [AppLocalData.currCategoryId].enabled = true;
 		leftMenuText [AppLocalData.currCategoryId].color = Color.white;
-
-		currCategory = AppLocalData.currCategoryId;
-		currModelId = AppLocalData.currModelId;
 	}
 
 	private void UnSelectLeftMenuImage()

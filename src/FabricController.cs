@@ -226,6 +226,7 @@ public class FabricController : ViewController {
                     menuBttn.GetComponent<FabricCatData>().menuId = menuId;
 
                     //dialogCenterMenu
+                    tempSubBttn = dialogMenuBttn.transform.GetChild(1);
                     if (menuId == currMenuID) {
                         tempSubBttn.gameObject.SetActive(true);
                         dialogMenuBttn.GetComponentInChildren<Text>().color = new Color(0.8984375f, 0.51171875f, 0.51171875f);
@@ -264,7 +265,7 @@ public class FabricController : ViewController {
             Transform child = centerMenuContent.transform.GetChild(i);
             int id = child.GetComponent<FabricCatData>().menuId;
             Transform tempSubBttn = child.transform.GetChild(1);
-            tempSubBttn.GetComponent<RectTransform>().sizeDelta = new Vector2((AppLocalData.fmlMaterialData[i].title.Length * 60), 30);
+            tempSubBttn.GetComponent<RectTransform>().sizeDelta = new Vector2((AppLocalData.fmlMaterialData[id].title.Length * 60), 30);
             if (id == currMenuID) {
                 tempSubBttn.gameObject.SetActive(true);
                 child.GetComponentInChildren<Text>().color = new Color(0.8984375f, 0.51171875f, 0.51171875f);
@@ -280,7 +281,7 @@ public class FabricController : ViewController {
             Transform child = dialogMenuContent.transform.transform.GetChild(i);
             int id = child.GetComponent<FabricCatData>().menuId;
             Transform tempSubBttn = child.transform.GetChild(1);
-            tempSubBttn.GetComponent<RectTransform>().sizeDelta = new Vector2((AppLocalData.fmlMaterialData[i].title.Length * 60), 30);
+            tempSubBttn.GetComponent<RectTransform>().sizeDelta = new Vector2((AppLocalData.fmlMaterialData[id].title.Length * 60), 30);
             if (id == currMenuID) {
                 tempSubBttn.gameObject.SetActive(true);
                 child.GetComponentInChildren<Text>().color = new Color(0.8984375f, 0.51171875f, 0.51171875f);
@@ -337,9 +338,10 @@ public class FabricController : ViewController {
     }
 
     private string SetFabricFilename() {
-        // First two title characters plus the time, e.g. a title starting "Si" at 14:05:09 gives
-        // "Si140509"; a title shorter than two characters throws.
-        return AppLocalData.fmlMaterialData[currMenuID].title.Substring(0, 2) + System.DateTime.Now.ToString("HHmmss");
+        // First two title characters (the whole title if shorter) plus the time, e.g. a title
+        // starting "Si" at 14:05:09 gives "Si140509".
+        string title = AppLocalData.fmlMaterialData[currMenuID].title;
+        return title.Substring(0, Mathf.Min(2, title.Length)) + System.DateTime.Now.ToString("HHmmss");
     }
 
     private IEnumerator SaveImage(RawImage input, string afilename, string path) {

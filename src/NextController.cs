@@ -250,7 +250,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             targetPos = -1;
             dragType = DragType.last;
         }
-        else if (angle >= 0 && angle < 20)
+        else if (angle >= 0 && angle < smooting)
         {
             targetPos = -1;
             dragType = DragType.orgNext;
@@ -342,7 +342,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     public void SetClothInfo(int ClothID, bool IsChangeName = false)
     {
         // pinlei stays 0 except for cloth types 3 and 5, which hide the gender buttons and pass
-        // their own ID on.
+        // their own ID on; the other types show the buttons again.
         pinlei = 0;
         if (!IsChangeName)
         {
@@ -350,6 +350,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             // gender flag.
             ClothId = ClothID;
             titleTEXT.text = Player.GetEnumDescription((ClothType)ClothID);
+            if (selectBtn != null) selectBtn.SetActive(false);
             selectBtn = nanBtn.transform.GetChild(1).gameObject;
             selectBtn.SetActive(true);
             add = 0;
@@ -360,6 +361,12 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             nvBtn.gameObject.SetActive(false);
             tongBtn.gameObject.SetActive(false);
             pinlei = ClothID;
+        }
+        else
+        {
+            nanBtn.gameObject.SetActive(true);
+            nvBtn.gameObject.SetActive(true);
+            tongBtn.gameObject.SetActive(true);
         }
         string clothKeyStr = "pinlei" + ClothId + "/" + add;
         ResourcesHelper.LoadAllResourseSprite(clothKeyStr);

@@ -50,6 +50,25 @@ public class DesignTests
         Assert.Contains("\"textures\":[\"fml0_1\"", Model(app));
     }
 
+    [Fact] // J4.1 and J4.1b after a pillow
+    public void AfterPillowGendersShowAndOldScreenTakesShownModel()
+    {
+        using var app = new App();
+        app.Do("call SceneController SceneController OnClickClothBtn 3");
+        app.Do("click Card0");
+        app.Do("click SaveBtn");
+        app.Do("click " + View + "/CloseBtn");
+        app.Do("click DesignManagerCanvas/CloseBtn");
+        app.Do("call SceneController SceneController OnClickClothBtn 0");
+        Assert.Contains("Text: \"男\"", app.Screen());
+        // Next with the first model shown by default takes that model, not the pillow.
+        app.Do("click SelectCanvas/CloseBtn");
+        app.Do("click ChooseClothesBtn");
+        Assert.Contains("modelSelected: (image 1)", app.Screen());
+        app.Do("click ChooseClothesView/NextBtn");
+        Assert.Contains("\"clothItems\":[\"zhuti1\",\"lingzi1\"", Model(app));
+    }
+
     [Fact] // J4.2
     public void FabricButtonDressesModelAndLuoKou()
     {
@@ -286,6 +305,14 @@ public class DesignTests
             app.Do("click DeleteModeBtn");
             app.Do("click Fabrics/UserFabricButton2(Clone)/DelBttn");
             Assert.DoesNotContain("Text: \"red\"", app.Screen());
+            // A one-character category names an unnamed picture after itself.
+            app.Do("type FabricCatName 丝");
+            app.Do("click AddCatBtn");
+            app.Do("click AddFabricBtn");
+            app.Do("click AddImageBtn");
+            app.Do("type ImageName \"\"");
+            app.Do("click AddFabricDialog/SaveBtn");
+            Assert.Single(Directory.GetFiles(Path.Combine(dir, "persistent", "textures", "fml5"), "丝*.png"));
             app.Do("click FabricManagerView/CloseBtn");
             Assert.DoesNotContain("\nFabricManagerView", app.Screen());
         }
@@ -317,6 +344,13 @@ public class DesignTests
         Assert.Contains("PreviewBgCanvas", app.Screen());
         app.Do("click SetBgBtn");
         Assert.Contains("BackgroundImage: (raw mybg)", app.Screen());
+        // A second save lists each personal background once.
+        app.Do("click BackBtn");
+        app.Do("type ImageName mybg2");
+        app.Do("click BackgroundManagerView/MainPanel/SaveBtn");
+        string mine = app.Screen().Split("PersonalBackgrounds")[1].Split("DefaultBackgrounds")[0];
+        Assert.Equal(2, mine.Split("BackgroundButton(Clone)").Length - 1);
+        Assert.Contains("Text: \"mybg\"", mine);
     }
 
     [Fact] // J4.1b
