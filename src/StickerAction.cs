@@ -42,15 +42,17 @@ public class StickerAction : MonoBehaviour
 		});
 
 		imageSaved.SetActive (false);
+		// A download disables the button; a refilled item takes clicks again.
+		GetComponent<Button> ().enabled = true;
 	}
 
 	/// <summary>
-	/// Saved stickers post only their id. Others post the id and texture, then the button is
-	/// disabled so the same download is not requested again.
+	/// Stickers showing the delete icon post only their id. Others post the id and texture, then
+	/// the button is disabled so the same download is not requested again.
 	/// </summary>
 	void OnStickerActionClick()
 	{
-		if(isSavedLocally)
+		if(AppLocalData.currStickerCateg == StickerCateg.我的 || isSavedLocally)
 		{
 			ObserverNotificationCenter.Instance.PostNotify("DeleteSticker", new object[]{stickerId});
 

@@ -201,6 +201,7 @@ public class StickerManagerController : MonoBehaviour
         //都是最终的贴图储存路径
         string pathTest = Path.Combine(AppLocalData.stickerSavedPath, Path.Combine(AppLocalData.currClothItemId.ToString(), ((int)astickerCateg).ToString()));
         //每回点击刷新按钮先清空内容框里的按钮
+        StopFolderLoading();
         ClearContentObjects(stickerListContent);
         //如果储存路径存在 并且ResourcesHelper中的userTexturesList不为空
         if (ResourcesHelper.userTexturesList.ContainsKey(pathTest) && ResourcesHelper.userTexturesList[pathTest].textures.Count > 0)
@@ -227,7 +228,18 @@ public class StickerManagerController : MonoBehaviour
         else
         {
             //从贴图储存路径读取贴图
-            StartCoroutine(SetStickerBttnFromFolder(pathTest));
+            folderLoading = StartCoroutine(SetStickerBttnFromFolder(pathTest));
+        }
+    }
+
+    // The folder list still being built; a new list or another category stops it.
+    Coroutine folderLoading;
+
+    void StopFolderLoading()
+    {
+        if (folderLoading != null)
+        {
+            StopCoroutine(folderLoading);
         }
     }
 
@@ -284,6 +296,7 @@ public class StickerManagerController : MonoBehaviour
     void OnStickerMenuBttnClick(StickerCateg item, Button aBttn)
     {
         ClearMenuSelectedBttn();
+        StopFolderLoading();
         ClearContentObjects(stickerListContent);
         AppLocalData.currStickerCateg = item;
         m_currMenuSelectedBttn = aBttn;
@@ -620,12 +633,19 @@ public class StickerManagerController : MonoBehaviour
                 string str = webRequest.downloadHandler.text;
                 ScreenShotData returnData = new ScreenShotData();
                 JsonUtility.FromJsonOverwrite(str, returnData);
-                // A status other than 0, or a response code other than 200, leaves the wait
-                // overlay open.
                 if (returnData.status == 0)
                 {
                     StartCoroutine(AddStickerToServer(returnData.result, bytes, t));
                 }
+                else
+                {
+                    UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
+                    UIManager.Instance.OpenTipsUI(returnData.e_msg);
+                }
+            }
+            else
+            {
+                UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
             }
         }
     }
@@ -669,6 +689,11 @@ public class StickerManagerController : MonoBehaviour
                 {
                     t.name = returnData.result.id.ToString();
                     StartCoroutine(SaveStickerToDisk(bytes, t));
+                }
+                else
+                {
+                    UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
+                    UIManager.Instance.OpenTipsUI(returnData.e_msg);
                 }
             }
             else

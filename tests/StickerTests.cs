@@ -176,6 +176,13 @@ public class StickerTests
 
         app.Do("click StickerManagerCanvas/CloseBtn");
         Assert.Contains("(raw " + mine.id + ")", Part(app.Screen(), "PatternContent3", "StickerManagerBtn"));
+
+        // A refused sticker (the login ran out) closes the wait overlay and says why.
+        lock (Shop.State) Shop.State.Tokens.Clear();
+        app.Do("click StickerManagerBtn");
+        app.Do("click UploadBtn");
+        Assert.Contains("登录失效", app.Do("click PickerBtn"));
+        Assert.DoesNotContain("WaitCanvas", app.Screen());
     }
 
     // Delete: a downloaded sticker that is in the recent list is deleted once from the manager: its file
