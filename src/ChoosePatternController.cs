@@ -146,7 +146,7 @@ public class ChoosePatternController : ViewController
                                 InstantiateMenuButton(itemId, activate);
                                 // Only the first item that is found and is not a sticker is marked
                                 // as selected; later items start unselected.
-                                activate = false;
+                                activate = activate && AppLocalData.clothItemsData[itemId].isSticker;
                             }
                         }
                     }
@@ -924,6 +924,7 @@ public class ChoosePatternController : ViewController
         WWW www = new WWW(url);
         yield return www;
         Texture2D texture = www.texture;
+        www.Dispose();
         if (texture == null)
         {
             Debug.LogError("Failed to load texture url:" + url);
@@ -1053,6 +1054,7 @@ public class ChoosePatternController : ViewController
         {
             Debug.LogError("CreateStickerObjFromServer: " + e.Message + " stickerId: " + stickerId + " pictureUrl: " + pictureUrl);
         }
+        www.Dispose();
     }
 
 

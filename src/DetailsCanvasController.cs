@@ -97,6 +97,7 @@ public class DetailsCanvasController : MonoBehaviour
                 Debug.LogError("cuowu");
             }
         }
+        webRequest.Dispose();
     }
     #endregion
 }

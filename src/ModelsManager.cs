@@ -446,11 +446,8 @@ public class ModelsManager : MonoBehaviour
                 }
                 else if (clothItemRenders_D[i].transform.parent.parent.tag == "detail")
                 {
-                    // The parent name is added only when the list is non-empty. A
-                    // grandparent-tagged detail met before any other entry is therefore never
-                    // recorded. Duplicates are checked only against the last entry, not the whole
-                    // list.
-                    if (details != null && details.Count != 0 && details[details.Count - 1] != clothItemRenders_D[i].transform.parent.name)
+                    // Duplicates are checked only against the last entry, not the whole list.
+                    if (details != null && (details.Count == 0 || details[details.Count - 1] != clothItemRenders_D[i].transform.parent.name))
                     {
                         details.Add(clothItemRenders_D[i].transform.parent.name);
                     }
@@ -611,9 +608,10 @@ public class ModelsManager : MonoBehaviour
             bumpColorCount = 0;
             foreach (Renderer render in renders)
             {
-                // Parts tagged "zhuangrentai" or "jinshu" are left out of colour blocking. They
-                // get no click handler, no collider, and no stored texture.
-                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu")//装人台
+                // Parts tagged "zhuangrentai", "jinshu" or "UnTiling" are left out of colour
+                // blocking, as applying and cancelling skip them. They get no click handler, no
+                // collider, and no stored texture.
+                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu" && render.gameObject.tag != "UnTiling")//装人台
                 {
                     SetBumpColorModelEvents(render);
                     SetBumpColorMeshCollider(render);
@@ -633,7 +631,7 @@ public class ModelsManager : MonoBehaviour
             bumpColorCount = 0;
             foreach (Renderer render in renders)
             {
-                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu")
+                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu" && render.gameObject.tag != "UnTiling")
                 {
                     // Swapping render.material resets mainTextureScale to that of the shared
                     // material. The scale is read first and written back after the swap so tiling
@@ -662,7 +660,7 @@ public class ModelsManager : MonoBehaviour
             this.bumpColorCount = 0;
             foreach (Renderer render in renders)
             {
-                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu")
+                if (render.gameObject.tag != "zhuangrentai" && render.gameObject.tag != "jinshu" && render.gameObject.tag != "UnTiling")
                 {
                     var scale = render.material.mainTextureScale;
                     render.material = defaulMaterial;

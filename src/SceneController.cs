@@ -993,6 +993,7 @@ public class SceneController : MonoBehaviour
         // Encoding happens after the camera and active target are reset, so it works from the
         // copied Texture2D and not from the destroyed RenderTexture.
         byte[] bytes = tex2.EncodeToPNG();
+        GameObject.Destroy(tex2);
         StartCoroutine(SendPicture(bytes, front));
     }
 
@@ -1061,6 +1062,7 @@ public class SceneController : MonoBehaviour
                 }
             }
         }
+        webRequest.Dispose();
     }
 
     public void UpLoadPhoto()
