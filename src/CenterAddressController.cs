@@ -99,7 +99,8 @@ public class CenterAddressController : MonoBehaviour {
             }
             // Setting isOn here runs before the new listener is attached, so preselecting an item
             // does not trigger a selection.
-            toggle.isOn = type == 1 ? i == tmepProvinceIndex : i == cityIndex;
+            // A tentative province has no city chosen yet, so its placeholder entry is ticked.
+            toggle.isOn = type == 1 ? i == tmepProvinceIndex : i == (tmepProvinceIndex == provinceIndex ? cityIndex : 0);
             toggle.onValueChanged.AddListener((bool isOn) =>
             {
                 if (isOn)
@@ -252,8 +253,9 @@ public class CenterAddressController : MonoBehaviour {
             SetAddressInfom infom = obj.GetComponent<SetAddressInfom>();
             infom.SetInfo(address.id);
             Button btn = obj.transform.GetChild(1).GetComponent<Button>();
-            // The button is clicked through its second child. Each rebuild adds another listener
-            // to reused rows without removing the old ones.
+            // The button is clicked through its second child. A reused row drops the listener of
+            // the address it showed before.
+            btn.onClick.RemoveAllListeners();
             btn.onClick.AddListener(() =>
             {
                 OpenEditAdrressUI(address.id);
@@ -272,6 +274,7 @@ public class CenterAddressController : MonoBehaviour {
                 phoneFiled.text = data.addressPhone;
                 addressFiled.text = data.address;
                 provinceIndex = data.provinces;
+                tmepProvinceIndex = data.provinces;
                 cityIndex = data.city;
                 // The saved province and city indexes are looked up directly in the lists, so they
                 // must still be in range for the current data.
@@ -288,8 +291,8 @@ public class CenterAddressController : MonoBehaviour {
             phoneFiled.text = string.Empty;
             addressFiled.text = string.Empty;
             cityInfo.text = string.Empty;
-            // Adding a new address does not reset provinceIndex and cityIndex, so the last region
-            // chosen carries over.
+            // A new address starts with no region, as its empty region text shows.
+            provinceIndex = tmepProvinceIndex = cityIndex = 0;
             isSave = true;
         }
         editGame.SetActive(true);

@@ -424,6 +424,36 @@ public class AccountTests
     }
 
     [Fact]
+    public void RegionPickerKeepsToTheAddressShown()
+    {
+        using var app = new App();
+        OpenProfile(app);
+        app.Do("click AddressBtn");
+        AddAddress(app, "张三", "13800000000", "人民路1号", 1, 4);
+        // A new address starts with no region.
+        app.Do("click AddBtn");
+        app.Do("type NameField 李四");
+        app.Do("type EditAddressCanvas/EditPanel/PhoneField 13800000001");
+        app.Do("type AddressField 中山路2号");
+        Assert.Contains("tip: 请填写完地址信息！", app.Do("click EditAddressCanvas/EditPanel/SaveBtn"));
+        app.Do("click RegionBtn");
+        app.Do("toggle CityList/Content/2 on");
+        app.Do("toggle CityList/Content/2 on");
+        app.Do("click EditAddressCanvas/EditPanel/SaveBtn");
+        // Editing 张三 picks a city of 北京, not of the province last picked.
+        app.Do("click AddressList/Content/AddressRow(Clone)/EditBtn");
+        app.Do("click RegionBtn");
+        app.Do("toggle CityList/Content/3 on");
+        Assert.Contains("CityInfo: \"北京市  朝阳区\"", app.Screen());
+        // In another province the old city's place is not ticked, so that city can be chosen.
+        app.Do("click RegionBtn");
+        app.Do("click ProvincesBtn");
+        app.Do("toggle CityList/Content/3 on");
+        app.Do("toggle CityList/Content/3 on");
+        Assert.Contains("CityInfo: \"广东省  珠海市\"", app.Screen());
+    }
+
+    [Fact]
     public void LocalPersonalInfo()
     {
         string file = Path.Combine(AppContext.BaseDirectory, "../../../../host/bin",
