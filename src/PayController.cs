@@ -306,7 +306,7 @@ public class PayController : MonoBehaviour
         }
         if (ifChartlet)
         {
-            if (yinhua == string.Empty || yinhua == null)
+            if (yinhua == "0")
             {
                 tishi.text = "请选择印刷工艺";
                 return;
@@ -591,7 +591,7 @@ public class PayController : MonoBehaviour
         }
         if (ifChartlet)
         {
-            if (yinhua == string.Empty || yinhua == null)
+            if (yinhua == "0")
             {
                 tishi.text = "请选择印刷工艺";
                 return;
@@ -650,7 +650,7 @@ public class PayController : MonoBehaviour
         }
         if (ifChartlet)
         {
-            if (yinhua == string.Empty || yinhua == null)
+            if (yinhua == "0")
             {
                 tishi.text = "请选择印刷工艺";
                 return;
@@ -827,6 +827,7 @@ public class PayController : MonoBehaviour
                 if (shopOrderInfo.status != 0)
                 {
                     UIManager.Instance.OpenTipsUI("获取信息失败，请重新登录");
+                    yield break;
                 }
                 switch (payType)
                 {
@@ -961,6 +962,7 @@ public class PayController : MonoBehaviour
                 if (shopOrderInfo.status != 0)
                 {
                     UIManager.Instance.OpenTipsUI("获取信息失败，请重新登录");
+                    yield break;
                 }
 
                 switch (payType)

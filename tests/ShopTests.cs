@@ -251,7 +251,11 @@ public class ShopTests
         app.Do("click ClothItemPictureButton(Clone)");
         app.Do("click StickerMenuContent/MenuButton(Clone)#2");
         app.Do("click PatternContent3/StickerPictureButton(Clone)#1");
-        AddToCart(app, "M", 1);
+        app.Do("click AddShopCarBtn");
+        Assert.Contains("Tishi: \"请选择印刷工艺\"", ChooseSize(app, "M") + app.Screen());
+        Assert.Empty(Cart(phone));
+        app.Do("toggle PrintWays/2 on");
+        ChooseSize(app, "M", 1);
         OpenCart(app);
         app.Do("click ShoppingItem(Clone)/SizeBtn");
         string dialog = app.Screen();
@@ -323,6 +327,37 @@ public class ShopTests
         Assert.Equal((0, 1, "158.00"), (order.whetherPayment, order.modeOfPayment, order.aggregateAmount));
         Assert.Equal("S", Assert.Single(order.customizationAppIndentSubsidiarySyrevikModels).size);
         Assert.Equal("M", Assert.Single(Cart(phone)).size);
+    }
+
+    [Fact]
+    public void FailedOrderStopsAtTheTip()
+    {
+        using var app = new App();
+        string phone = app.SignIn();
+        Design(app);
+        AddToCart(app, "M");
+        OpenCart(app);
+        app.Do("toggle ShoppingItem(Clone)/Toggle on");
+        app.Do("click Bottom/PayBtn");
+        AddAddress(app);
+        app.Do("toggle PayWays/1 on");
+        // The login has expired: both checkout and buying now are refused.
+        lock (Shop.State) foreach (var t in Shop.State.Tokens.Where(t => t.Value == UserId(phone)).ToList()) Shop.State.Tokens.Remove(t.Key);
+        string answer = app.Do("click PayPanel/BuyBtn");
+        Assert.Contains("tip: 获取信息失败，请重新登录", answer);
+        Assert.DoesNotContain("支付未完成", answer);
+        Assert.Contains("PayPanel", app.Screen());
+
+        app.Do("click PayCanvas/CloseBtn");
+        app.Do("click MainTab");
+        Design(app);
+        answer = BuyNow(app, false);
+        Assert.Contains("tip: 获取信息失败，请重新登录", answer);
+        Assert.DoesNotContain("支付未完成", answer);
+        string screen = app.Screen();
+        Assert.Contains("PayPanel", screen);
+        Assert.DoesNotContain("WaitCanvas", screen);
+        Assert.Empty(Orders(phone));
     }
 
     // ---- J5.11 my orders ----
