@@ -33,13 +33,14 @@ public class OrderInfoShowController : MonoBehaviour
         urgeBtn.SetActive(false);
         payBtn.SetActive(false);
         getBtn.SetActive(false);
+        deleteBtn.SetActive(false);
         gotoShowBtn.SetActive(false);
         showBtn.SetActive(false);
     }
     public void SetOrderInfo(OrderInfo orderInfo)
     {
         // All state buttons are hidden first, so a reused card shows only the buttons for the new
-        // state. deleteBtn is hidden in the prefab; only an unpaid order shows it.
+        // state; only an unpaid order shows deleteBtn.
         SeTBtnsActive();
         info = orderInfo;
         if (orderInfo != null)
@@ -81,8 +82,9 @@ public class OrderInfoShowController : MonoBehaviour
                 shipmentsStr = "交易成功";
                 gotoShowBtn.SetActive(info.ifShow == 0);
                 showBtn.SetActive(info.ifShow == 1);
-                // A listener is added on every fill, so a card refilled in the completed state
-                // opens the show screen once for each fill when tapped.
+                // A refilled card drops the listener of its last fill, so a tap opens the show
+                // screen once.
+                gotoShowBtn.GetComponent<Button>().onClick.RemoveAllListeners();
                 gotoShowBtn.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     GameObject obj = UIManager.Instance.OpenUI(GlobalConstant.UIName.GotoShowCanvas);

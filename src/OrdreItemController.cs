@@ -53,6 +53,7 @@ public class OrdreItemController : MonoBehaviour
         WWW www = new WWW(info.screenshotFront);
         yield return www;
         Texture2D texture2D = www.texture;
+        www.Dispose();
         modelImg.texture = texture2D;
         Player.Instance.OrderModelDic[info.screenshotFront] = texture2D;
 

@@ -27,10 +27,10 @@ public class SelectAddressController : MonoBehaviour
         }
 
         RectTransform rect = this.gameObject.GetComponent<RectTransform>();
-        height = scrollRect.horizontal ? rect.rect.height : rect.rect.width;
+        height = scrollRect.horizontal ? rect.rect.width : rect.rect.height;
         // Number of cells that fit in the view along one axis plus one, e.g. 600 over 100 cell
         // plus 20 spacing gives 5 + 1 = 6.
-        AddCount = (int)(height / (layoutGroup.cellSize.y + layoutGroup.spacing.y))+1;
+        AddCount = (int)(height / (scrollRect.horizontal ? layoutGroup.cellSize.x + layoutGroup.spacing.x : layoutGroup.cellSize.y + layoutGroup.spacing.y))+1;
     }
 
     private void OnMouseUp()
@@ -50,6 +50,7 @@ public class SelectAddressController : MonoBehaviour
             {
                 isEnd = false;
             }
+            last = cur;
         }
     }
 

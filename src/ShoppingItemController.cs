@@ -102,6 +102,7 @@ public class ShoppingItemController : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         Texture2D texture2D = www.texture;
+        www.Dispose();
         if (!Player.Instance.OrderModelDic.ContainsKey(url))
         {
             Player.Instance.OrderModelDic.Add(url, texture2D);
