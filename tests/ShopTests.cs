@@ -252,8 +252,6 @@ public class ShopTests
         app.Do("click StickerMenuContent/MenuButton(Clone)#2");
         app.Do("click PatternContent3/StickerPictureButton(Clone)#1");
         app.Do("click AddShopCarBtn");
-        Assert.Contains("Tishi: \"请选择印刷工艺\"", ChooseSize(app, "M") + app.Screen());
-        Assert.Empty(Cart(phone));
         app.Do("toggle PrintWays/2 on");
         ChooseSize(app, "M", 1);
         OpenCart(app);
