@@ -59,8 +59,8 @@ public class BuyShowController : MonoBehaviour {
             // for the same page.
             isWait = true;
             // Infoindex counts loaded posts in pages of five, so 10 posts gives page 10 / 5 + 1 =
-            // 3.
-            StartCoroutine(GetBuyerShowIngo(Infoindex / 5 + 1, false));
+            // 3, in the sort order of the list shown (AisNewest, set by its last request).
+            StartCoroutine(GetBuyerShowIngo(Infoindex / 5 + 1, false, AisNewest));
 
         }
     }
@@ -212,6 +212,7 @@ public class BuyShowController : MonoBehaviour {
                 isWait = false;
             }
         }
+        webRequest.Dispose();
     }
 
     /// <summary>

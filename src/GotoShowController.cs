@@ -178,11 +178,14 @@ public class GotoShowController : MonoBehaviour
     private void ClearGotoShowPannel()
     {
         // Keeps the first two children and the last one, which is the add button, and destroys
-        // only the thumbnails between them.
+        // only the thumbnails between them, with the photos they stand for.
         for (int i = 2; i < ImgParent.childCount - 1; i++)
         {
             Destroy(ImgParent.GetChild(i).gameObject);
         }
+        imgList.Clear();
+        picList.Clear();
+        AddImgeBtn.gameObject.SetActive(true);
 
         ReportText.text = string.Empty;
     }
@@ -246,11 +249,16 @@ public class GotoShowController : MonoBehaviour
                 // were picked.
                 imgBcakList.Add(data.result);
                 // The comment is only sent when every upload has succeeded. A failed upload goes
-                // to the retry prompt, and a status other than 0 never reaches this point.
+                // to the retry prompt; a refused one closes the wait screen and shows why.
                 if (imgBcakList.Count == imgList.Count)
                 {
                     StartCoroutine(CommentReport());
                 }
+            }
+            else
+            {
+                UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
+                UIManager.Instance.OpenTipsUI(data.e_msg);
             }
         }
     }

@@ -15,13 +15,13 @@ public class JudgeDrag : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandl
 
     public void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData)
     {
+        // A timer left from an earlier drag must not resume automatic behaviour during this one.
+        StopAllCoroutines();
         isAuto = false;
     }
 
     public void OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData)
     {
-        // Each drag end starts its own timer, so an older timer can set isAuto back during a newer
-        // drag.
         StartCoroutine(WaitSomeSeconds());
     }
 

@@ -175,6 +175,9 @@ public class OnesCommentCanvasController : MonoBehaviour {
         isWait = false;
       }
     }
+    // A refused page (non-zero status or a code other than 200) leaves the next scroll free to ask
+    // again; a lost connection keeps it for the tip's retry.
+    isWait = webRequest.isNetworkError || webRequest.isHttpError;
   }
   private void ClearCommentObjList() {
     for (int i = 0; i < CommentObjList.Count; i++) {
@@ -251,6 +254,8 @@ public class OnesCommentCanvasController : MonoBehaviour {
 
       var m_Comment = new ReplyCommentCommentData();
       JsonUtility.FromJsonOverwrite(dataJson, m_Comment);
+      // A refused reply keeps the input open and adds no row.
+      if (m_Comment.status != 0) yield break;
 
       total++;
       var commentCountText = total == 0 ? "未评论" : string.Format("共{0}条评论", total);
@@ -258,7 +263,9 @@ public class OnesCommentCanvasController : MonoBehaviour {
       var Obj = Instantiate(OnesInfoCommentPre);
       Obj.transform.SetParent(InfoCommentParent);
       Obj.transform.localScale = Vector3.one;
-      // New rows go near the top, while paged rows are inserted toward the end.
+      // New rows go near the top, while paged rows are inserted toward the end. The row is added
+      // to CommentObjList and list at the same place and counted in Infoindex, so paged binds start
+      // after it and its copy in a later page is dropped by id.
       Obj.transform.SetSiblingIndex(1);
       CommentObjList.Add(Obj);
       Obj.SetActive(true);
@@ -268,6 +275,8 @@ public class OnesCommentCanvasController : MonoBehaviour {
       commentCommentData.userModel = LoginController.userServerLoginData.result.user;
       // Only a reply to a reply names its target: the author of the reply answered.
       commentCommentData.toUserModel = type == 1 ? replyData.userModel : null;
+      list.Add(commentCommentData);
+      Infoindex = list.Count;
       comment.SetInfo(commentCommentData);
       commetnInput.text = string.Empty;
       // Lets the list row for this comment raise its reply count.

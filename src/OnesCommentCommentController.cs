@@ -30,8 +30,8 @@ public class OnesCommentCommentController : MonoBehaviour {
         IsClick = false;
         timer = 0f;
         if (clickCount % 2 != 0) {
-          // The like is sent with toUserId as the related user, not the author's userId.
-          Player.Instance.ClickPraiseBtn(commentData.id, PraiseType.CommentaryComments, commentData.toUserId);
+          // The like is credited to the reply's author.
+          Player.Instance.ClickPraiseBtn(commentData.id, PraiseType.CommentaryComments, commentData.userId);
         }
 
         clickCount = 0;

@@ -200,7 +200,6 @@ public class OnesShowController : MonoBehaviour
             string dataJson = webRequest.downloadHandler.text;
             CommentInfoData Commentdata = new CommentInfoData();
             JsonUtility.FromJsonOverwrite(dataJson, Commentdata);
-            // On a non-zero status, isWait is never cleared, so no further pages load on scroll.
             if (Commentdata.status == 0)
             {
                 SetCommentInfo(Commentdata.result, false);
@@ -210,6 +209,9 @@ public class OnesShowController : MonoBehaviour
                 isWait = false;
             }
         }
+        // A refused page (non-zero status or a code other than 200) leaves the next scroll free to
+        // ask again.
+        isWait = false;
     }
     //创建图片
     private void CreateImage()
@@ -315,6 +317,8 @@ public class OnesShowController : MonoBehaviour
             string dataJson = webRequest.downloadHandler.text;
             ReplyCommentData data = new ReplyCommentData();
             JsonUtility.FromJsonOverwrite(dataJson, data);
+            // A refused comment keeps the input open and adds no row.
+            if (data.status != 0) yield break;
             CloseCommentUI();
             ObserverNotificationCenter.Instance.PostNotify("AddCommentCount", infoData.id);
             // The count is bumped locally instead of reloading the list from the server.
@@ -325,8 +329,8 @@ public class OnesShowController : MonoBehaviour
             control.transform.SetParent(InfoCommentParent);
             control.transform.localScale = Vector3.one;
             // A newly posted comment is placed at a fixed sibling slot, 8, above the older rows.
-            // It is also added to CommentObjList, which is the same list paged rows index into, so
-            // later paged binds may reuse this row for a different comment.
+            // It is added to CommentObjList and list at the same place and counted in Infoindex,
+            // so paged binds start after it and its copy in a later page is dropped by id.
             control.transform.SetSiblingIndex(8);
             CommentObjList.Add(control);
             control.SetActive(true);
@@ -336,6 +340,8 @@ public class OnesShowController : MonoBehaviour
             // The reply payload is given the current user's profile so the row can show the
             // author's name and avatar.
             commentdata.userModel = LoginController.userServerLoginData.result.user;
+            list.Add(commentdata);
+            Infoindex = list.Count;
             controller.SetInfo(commentdata, infoData);
             commetnInput.text = string.Empty;
         }
@@ -349,7 +355,7 @@ public class OnesShowController : MonoBehaviour
         formData.AddField("buyersShowId", infoData.id);
         formData.AddField("buyersShowCommentId", playerCommentData.id);
         formData.AddField("type", 0);
-        formData.AddField("toUserId", playerCommentData.showUserId);
+        formData.AddField("toUserId", playerCommentData.userId);
         formData.AddField("showUserId", infoData.userId); //给哪个爱好者
         formData.AddField("comment", commetnInput.text);
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.SendCommentCommentBuyShow, formData);
@@ -363,6 +369,10 @@ public class OnesShowController : MonoBehaviour
         if (webRequest.responseCode == 200)
         {
             string dataJson = webRequest.downloadHandler.text;
+            ReplyCommentCommentData data = new ReplyCommentCommentData();
+            JsonUtility.FromJsonOverwrite(dataJson, data);
+            // A refused reply keeps the input open and refreshes no row.
+            if (data.status != 0) yield break;
             CloseCommentUI();
             // A reply is not inserted here. The matching comment row refreshes itself from this
             // notification. The input is cleared after the post because the notification carries

@@ -16,7 +16,10 @@ public class ScrollViewAutomaticController : MonoBehaviour
     {
         scrollRect = GetComponent<ScrollRect>();
         if (scrollRect == null)
+        {
             Destroy(this);
+            return;
+        }
 
         judgeDrag = scrollRect.content.gameObject.GetComponent<JudgeDrag>();
         if (judgeDrag == null)

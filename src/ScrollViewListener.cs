@@ -39,7 +39,8 @@ public class ScrollViewListener : MonoBehaviour, IBeginDragHandler, IEndDragHand
         // Waits one frame so the children of listItem exist before they are counted.
         yield return null;
         // 假设content下的子节点才是可滑动的节点数  
-        pageIndex = listItem.transform.childCount / pageCount - 1;
+        if (listItem != null)
+            pageIndex = listItem.transform.childCount / pageCount - 1;
         if (text != null)
             text.text = $"{1}/{(pageIndex + 1)}";
         if (listItem != null && listItem.transform.childCount != 0)

@@ -30,7 +30,7 @@ public class SetImage : MonoBehaviour
             }
             else
             {
-                StartCoroutine(SetModelImg(url));
+                StartCoroutine(SetModelImg(url, isChangeRect));
             }
         }
        
@@ -38,14 +38,21 @@ public class SetImage : MonoBehaviour
 
     }
 
-    private IEnumerator SetModelImg(string url)
+    private IEnumerator SetModelImg(string url, bool isChangeRect)
     {
         // Forces https before the request; the cache key is this rewritten url, so an http url
         // never matches on the first lookup.
         url = url.Replace("http:", "https:");
         WWW www = new WWW(url);
         yield return www;
+        // A failed download is neither cached nor shown, so a later call fetches it again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         Texture2D texture2D = www.texture;
+        www.Dispose();
         if (!Player.Instance.OrderModelDic.ContainsKey(url))
         {
             Player.Instance.OrderModelDic.Add(url, texture2D);
@@ -53,7 +60,10 @@ public class SetImage : MonoBehaviour
             ObserverNotificationCenter.Instance.PostNotify("AddList", texture2D);
         }
 
-        ChangeIamgeSize(texture2D);
+        if (isChangeRect)
+        {
+            ChangeIamgeSize(texture2D);
+        }
         rawImage.texture = texture2D;
     }
 

@@ -88,9 +88,9 @@ public class ShowInfoController : MonoBehaviour
     {
         infoData = data;
         string showText = infoData.comment;
-        // Length is read before the null check below, so a null comment throws here; text of 36 or
-        // more characters is cut to 36 and gets an ellipsis.
-        if (infoData.comment.Length >= 36)
+        // Text of 36 or more characters is cut to 36 and gets an ellipsis; a null or empty one
+        // shows "分享图片".
+        if (showText != null && showText.Length >= 36)
         {
             showText = showText.Substring(0, 36) + "...";
         }

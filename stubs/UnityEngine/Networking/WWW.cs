@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Transfer.done; } }
 
+        public string error { get { return isDone ? m_Transfer.error : null; } }
+
         public override bool keepWaiting { get { return !isDone; } }
 
         public string text
