@@ -158,7 +158,8 @@ public class ShowTests
     {
         using var app = new App();
         U b = NewUser();
-        for (int i = 1; i <= 6; i++) NewShow(b, "别人的秀" + i);
+        var others = Enumerable.Range(1, 6).Select(i => NewShow(b, "别人的秀" + i)).ToList();
+        Like(b, 1, others[0]);  // the oldest is hot too
         var (me, show) = SignInWithShow(app, "我的秀");
         Like(b, 1, show);
         Comment(b, show, "赞");
@@ -172,12 +173,16 @@ public class ShowTests
         Assert.Contains("别人的秀1", feed);
 
         app.Do("click HotBtn");
-        string expected;
+        List<string> hot;
         lock (Shop.State)
-            expected = Shop.State.Shows.Where(x => x.ifShow == 1).OrderByDescending(x => Shop.State.PraiseCount(1, x.id) + x.comments).ThenByDescending(x => x.id).First().comment;
+            hot = Shop.State.Shows.Where(x => x.ifShow == 1).OrderByDescending(x => Shop.State.PraiseCount(1, x.id) + x.comments).ThenByDescending(x => x.id).Select(x => x.comment).ToList();
         feed = Canvas(app.Screen(), "BuyAFamilyShowCanvas");
         Assert.Contains("HotSelected", feed);
-        Assert.Matches("(?s)        0\n.*?Content: \"" + Regex.Escape(expected) + "\"", feed);
+        Assert.Matches("(?s)        0\n.*?Content: \"" + Regex.Escape(hot[0]) + "\"", feed);
+        app.Do("call Shows ScrollRect set_verticalNormalizedPosition 1");
+        app.Do("call Shows ScrollRect set_verticalNormalizedPosition 0");  // the next page in hot order too
+        var shown = Regex.Matches(Canvas(app.Screen(), "BuyAFamilyShowCanvas"), "^          Content: \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
+        Assert.Equal(hot.Take(10), shown);
 
         app.Do("click MyTab");
         app.Do("click MyShowBtn");
@@ -187,6 +192,22 @@ public class ShowTests
         Assert.Contains("DeleteBtn", feed);
         Assert.DoesNotContain("TopButtons", feed);
         Assert.DoesNotContain("别人的秀", feed);
+    }
+
+    // A picture that failed to download is fetched again when the feed reloads.
+    [Fact]
+    public void FailedPictureFetchedAgain()
+    {
+        using var app = new App();
+        U me = Of(app.SignIn());
+        string files = Shop.App.BaseUrl + "/file/", late = "late" + me.Id + ".png";
+        me.Post("/customizationAppBuyersShowSyrevik/save", "comment", "迟到的图", "ifShow", "1", "indentSubsidiaryId", PaidOrder(me).ToString(),
+            "screenshotFront", files + "size1.png", "picture1", files + late);
+        app.Do("click ShowTab");
+        Assert.Contains("ShowImage(Clone): (raw none)", Node(app.Screen(), "0"));
+        lock (Shop.State) Shop.State.AddFile(late, Shop.State.Files["size3.png"].data);
+        app.Do("click NewestBtn");
+        Assert.DoesNotContain("ShowImage(Clone): (raw none)", Node(app.Screen(), "0"));
     }
 
     // J6.3: a like flips the icon and count at once and reaches the server after the pause; two quick taps send nothing.
@@ -257,10 +278,14 @@ public class ShowTests
         Assert.Contains("CommentCount: \"共11条评论\"", page);
         Assert.Equal(10, Rows(page, "CommentRow(Clone)"));
         Assert.Contains("Content: \"评论11\"", page);
+        app.Do("click OnesShowCanvas/CommentBtn");  // a comment posted before the next page stays
+        app.Do("type CommentInput 我的新评论");
+        app.Do("click OnesShowCanvas/CommentPanel/SendBtn");
         app.Do("click MoreBtn");
         app.Do("call Scroll ScrollRect set_verticalNormalizedPosition 0");
         page = Canvas(app.Screen(), "OnesShowCanvas");
-        Assert.Equal(11, Rows(page, "CommentRow(Clone)"));
+        Assert.Equal(12, Rows(page, "CommentRow(Clone)"));
+        Assert.Contains("Content: \"我的新评论\"", page);
         Assert.Contains("Content: \"评论1\"", page);
         Assert.Contains("\"没有了\"", page);
     }
@@ -294,6 +319,14 @@ public class ShowTests
             Assert.Equal(("好看", me.Id), (c.comment, c.userId));
             Assert.Contains(Shop.State.Notices, n => n.userId == owner.Id && n.type == 2 && n.targetId == c.id);
         }
+
+        owner.Post("/customizationAppBuyersShowSyrevik/delete", "id", show.ToString());  // now refused: no row, same count
+        app.Do("click OnesShowCanvas/CommentBtn");
+        app.Do("type CommentInput 还在吗");
+        app.Do("click OnesShowCanvas/CommentPanel/SendBtn");
+        page = Canvas(app.Screen(), "OnesShowCanvas");
+        Assert.Contains("CommentCount: \"共1条评论\"", page);
+        Assert.Equal(1, Rows(page, "CommentRow(Clone)"));
     }
 
     // J6.7: tapping a comment opens the reply input for its author; the reply shows under the comment.
@@ -364,6 +397,28 @@ public class ShowTests
             Assert.Equal((1, reply, "回复回复"), (mine[0].type, mine[0].buyersShowCommentCommentId, mine[0].comment));
             Assert.Equal((0, "楼主说"), (mine[1].type, mine[1].comment));
         }
+    }
+
+    // J6.8: a reply posted before the next page of replies stays, and the page adds the rest.
+    [Fact]
+    public void PostedReplyKeptThroughPaging()
+    {
+        using var app = new App();
+        var (me, show) = SignInWithShow(app, "翻页回复");
+        U b = NewUser();
+        int comment = Comment(b, show, "楼");
+        for (int i = 1; i <= 20; i++) Reply(b, comment, "回复" + i);
+        app.Do("click ShowTab");
+        app.Do("click 0/CommentBtn");
+        app.Do("click Replies/CommentCount");
+        app.Do("click Header/CommentBtn");
+        app.Do("type CommentInput 我也回");
+        app.Do("click OnesCommentCanvas/CommentPanel/SendBtn");
+        app.Do("call OnesCommentCanvas/Scroll ScrollRect set_verticalNormalizedPosition 0");
+        string thread = Canvas(app.Screen(), "OnesCommentCanvas");
+        Assert.Equal(21, Rows(thread, "CommentCommentRow(Clone)"));
+        Assert.Contains("Content: \"我也回\"", thread);
+        Assert.Contains("Content: \"回复20\"", thread);
     }
 
     // J6.9: a show's item goes to my cart (with the show's design), or to the pay page.
