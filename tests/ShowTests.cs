@@ -152,6 +152,35 @@ public class ShowTests
         Assert.DoesNotContain("去晒单", card);
     }
 
+    // J6.1: photos picked for one item of an order are not posted with another item chosen after.
+    [Fact]
+    public void PhotosDroppedOnItemSwitch()
+    {
+        using var app = new App(pickerFile: Photo());
+        U me = Of(app.SignIn());
+        string files = Shop.App.BaseUrl + "/file/";
+        string Row() => me.Post("/customizationAppShoppingCartSyrevik/save", "modelId", "1", "shellFabricId", "1", "quantity", "1", "size", "M",
+            "screenshotFront", files + "size1.png", "screenshotVerso", files + "size2.png").GetProperty("id").ToString();
+        JsonElement order = me.Post("/customizationAppIndentMainSyrevik/buy", "consignee", "张三", "phone", "13900000000", "provinces", "北京",
+            "cities", "北京", "areas", "1", "detailedAddress", "路1号", "shoppingCart", Row() + "," + Row(), "modeOfPayment", "1").GetProperty("indentModel");
+        int id = order.GetProperty("id").GetInt32();
+        Shop.State.MarkPaid(id);
+        Shop.State.Ship(id, "SF" + id, ("2024-01-01 10:00", "已发货"));
+        me.Post("/customizationAppIndentSyrevik/confirmReceipt", "customizationAppIndentSyrevikId", id.ToString());
+        app.Do("click MyTab");
+        app.Do("click MyOrderBtn");
+        app.Do("click GotoShowBtn");
+        app.Do("click AddImageBtn");
+        app.Do("click PickerBtn");
+        app.Do("toggle 1 on");
+        app.Do("type ReportText 第二件");
+        app.Do("click ReportBtn");
+        Show s;
+        lock (Shop.State) s = Shop.State.Shows.Last(x => x.userId == me.Id);
+        Assert.Equal(order.GetProperty("customizationAppIndentSubsidiarySyrevikModels")[1].GetProperty("id").GetInt32(), s.indentSubsidiaryId);
+        Assert.Equal("", s.picture1);
+    }
+
     // J6.2: newest and hot, more on scrolling, and my shows only (with their delete button).
     [Fact]
     public void BrowseShowsNewestHotMoreAndMine()
