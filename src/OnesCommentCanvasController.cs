@@ -177,7 +177,9 @@ public class OnesCommentCanvasController : MonoBehaviour {
     }
     // A refused page (non-zero status or a code other than 200) leaves the next scroll free to ask
     // again; a lost connection keeps it for the tip's retry.
-    isWait = webRequest.isNetworkError || webRequest.isHttpError;
+    if (!webRequest.isNetworkError && !webRequest.isHttpError) {
+      isWait = false;
+    }
   }
   private void ClearCommentObjList() {
     for (int i = 0; i < CommentObjList.Count; i++) {
