@@ -52,6 +52,12 @@ public class OrdreItemController : MonoBehaviour
         info.screenshotFront = info.screenshotFront.Replace("http:", "https:");
         WWW www = new WWW(info.screenshotFront);
         yield return www;
+        // A failed download is neither cached nor shown, so a later call fetches it again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         Texture2D texture2D = www.texture;
         www.Dispose();
         modelImg.texture = texture2D;

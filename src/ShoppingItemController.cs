@@ -101,6 +101,12 @@ public class ShoppingItemController : MonoBehaviour
         url = url.Replace("http:", "https:");
         WWW www = new WWW(url);
         yield return www;
+        // A failed download is neither cached nor shown, so a later call fetches it again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         Texture2D texture2D = www.texture;
         www.Dispose();
         if (!Player.Instance.OrderModelDic.ContainsKey(url))

@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Transfer.done; } }
 
-        public string error { get { return isDone ? m_Transfer.error : null; } }
-
         public override bool keepWaiting { get { return !isDone; } }
 
         public string text
