@@ -178,7 +178,7 @@ public class StickerTests
         Assert.Contains("(raw " + mine.id + ")", Part(app.Screen(), "PatternContent3", "StickerManagerBtn"));
 
         // A refused sticker (the login ran out) closes the wait overlay and says why.
-        lock (Shop.State) Shop.State.Tokens.Clear();
+        lock (Shop.State) foreach (var t in Shop.State.Tokens.Where(t => t.Value == me).ToList()) Shop.State.Tokens.Remove(t.Key);
         app.Do("click StickerManagerBtn");
         app.Do("click UploadBtn");
         Assert.Contains("登录失效", app.Do("click PickerBtn"));
