@@ -44,17 +44,17 @@ public class FeedbackCanvasController : MonoBehaviour
 
     private void OnClickToggleGroup() {
 
-        var Toggles = deviceToggle.GetComponentsInChildren<Toggle>();
+        var toggles = deviceToggle.GetComponentsInChildren<Toggle>();
         // feedbackType starts at 0, so the first toggle is on by default.
-        Toggles[feedbackType].isOn = true;
-        foreach (var temp in Toggles) {
+        toggles[feedbackType].isOn = true;
+        foreach (var toggle in toggles) {
 
-            temp.onValueChanged.AddListener(
+            toggle.onValueChanged.AddListener(
                 (isOn) => {
                     if (isOn == true) {
                         // A toggle's GameObject name is parsed as the feedback type number, so
                         // toggle names must be integers.
-                        feedbackType = int.Parse(temp.name);
+                        feedbackType = int.Parse(toggle.name);
 
                     }
                 });

@@ -121,9 +121,9 @@ public class NoticeInfoController : MonoBehaviour
         }
         else if (webRequest.responseCode == 200)
         {//请求成功请求
-            string good = webRequest.downloadHandler.text;//获取服务器返回的结果
+            string dataJson = webRequest.downloadHandler.text;//获取服务器返回的结果
             ShowInfoResultData data = new ShowInfoResultData();
-            JsonUtility.FromJsonOverwrite(good, data);//将结果转成对象
+            JsonUtility.FromJsonOverwrite(dataJson, data);//将结果转成对象
             if (data.status == 0)
             {//逻辑：0成功 -1登录失败或已过期 1无法请求
                 showInfoData = data.result;
@@ -148,9 +148,9 @@ public class NoticeInfoController : MonoBehaviour
         }
         else if (webRequest.responseCode == 200)
         {//请求成功请求
-            string good = webRequest.downloadHandler.text;//获取服务器返回的结果
+            string dataJson = webRequest.downloadHandler.text;//获取服务器返回的结果
             ReplyCommentData data = new ReplyCommentData();
-            JsonUtility.FromJsonOverwrite(good, data); //将结果转成对象
+            JsonUtility.FromJsonOverwrite(dataJson, data); //将结果转成对象
             if (data.status == 0)
             {//逻辑：0成功 -1登录失败或已过期 1无法请求
                 commentData = data.result;

@@ -31,16 +31,16 @@ public class PensonalCenterController : MonoBehaviour {
 	}
 
 	void OnClickEditBtn() {
-		string conetnt = this.editPersonalInfoText.text;
+		string content = this.editPersonalInfoText.text;
 		string title = this.editPersonalNameText.text;
-		this.personalInfoText.text = conetnt;
+		this.personalInfoText.text = content;
 		// The entry must exist before its fields are set, because the indexer throws on a missing
 		// key.
 		if (!AppLocalData.personalInfoDic.ContainsKey(AppLocalData.userLoginNum)) {
 			// The id is the key the entry is read back under at the next start.
 			AppLocalData.personalInfoDic.Add(AppLocalData.userLoginNum, new personalInfoData { id = AppLocalData.userLoginNum });
 		}
-		AppLocalData.personalInfoDic[AppLocalData.userLoginNum].content = conetnt;
+		AppLocalData.personalInfoDic[AppLocalData.userLoginNum].content = content;
 		AppLocalData.personalInfoDic[AppLocalData.userLoginNum].title = title;
 		// Saving comes after both content and title are written, so the stored entry holds both.
 		AppLocalData.SavePersonalInfomation();
