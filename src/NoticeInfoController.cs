@@ -37,9 +37,9 @@ public class NoticeInfoController : MonoBehaviour
         nameText.text = noticeData.operatorUserModel.nickname;//名字
         // Type 2 is a comment notice: its text and post are fetched from the server, and only it
         // shows the post link and reply button.
-        ShowObj.SetActive(noticeData.type == 2);//点击展示秀场跳转是否可见
+        ShowObj.SetActive(noticeData.type == (int)NoticeType.Comment);//点击展示秀场跳转是否可见
         
-        if (noticeData.type == 2)
+        if (noticeData.type == (int)NoticeType.Comment)
         {//评论通知
             StartCoroutine(GetNoticeInfoData());
             replyBtn.gameObject.SetActive(true);
