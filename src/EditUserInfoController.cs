@@ -23,7 +23,7 @@ public class EditUserInfoController : MonoBehaviour {
     [SerializeField] private InputField newPassword;
     [SerializeField] private InputField newPasswordAgain;
 
-    Texture2D t;
+    Texture2D headTexture;
     string headUrl;
     string password;
     string nickName="123";
@@ -105,15 +105,15 @@ public class EditUserInfoController : MonoBehaviour {
     private void UpLoadHearImg(object[] obj) {
         // Kept in a field so a retry can re-encode it and the texture can be shown after the
         // server confirms.
-        t = obj[0] as Texture2D;
-        byte[] bytes = t.EncodeToPNG();
+        headTexture = obj[0] as Texture2D;
+        byte[] bytes = headTexture.EncodeToPNG();
         StartCoroutine(UpLoadUserHead(bytes));
     }
     /// <summary>
     /// 再次发送请求
     /// </summary>
     private void AgainUpLoadUserHead() {
-        byte[] bytes = t.EncodeToPNG();
+        byte[] bytes = headTexture.EncodeToPNG();
         StartCoroutine(UpLoadUserHead(bytes));
     }
     /// <summary>
@@ -189,8 +189,8 @@ public class EditUserInfoController : MonoBehaviour {
             LoginController.userServerLoginData.result.user.headPhoto = headUrl;
             UIManager.Instance.OpenTipsUI("修改成功！");
             // The preview is updated only after the server accepts the new headPhoto url.
-            headImg.texture = t;
-            editHeadImg.texture = t;
+            headImg.texture = headTexture;
+            editHeadImg.texture = headTexture;
         }
         webRequest.Dispose();
     }
