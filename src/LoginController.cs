@@ -369,9 +369,9 @@ public class LoginController : MonoBehaviour
         else
         {
             StringBuilder sb = new StringBuilder();
-            foreach (var dict in webRequest.GetResponseHeaders())
+            foreach (var header in webRequest.GetResponseHeaders())
             {
-                sb.Append(dict.Key).Append(": \t[").Append(dict.Value).Append("]\n");
+                sb.Append(header.Key).Append(": \t[").Append(header.Value).Append("]\n");
             }
             Debug.Log(sb.ToString());
             Debug.Log(webRequest.downloadHandler.text);
@@ -578,12 +578,12 @@ public class LoginController : MonoBehaviour
     public void EndWriteUserField(string value)
     {
         string headPhoto = "picture" + value + ".png";
-        string oldHeadPhoto = Player.Instance.PathForFile(headPhoto, "Work");
+        string headPath = Player.Instance.PathForFile(headPhoto, "Work");
         // A non-empty PlayerPrefs entry marks a cached picture for this login name; otherwise the
         // default head image is shown.
         if (PlayerPrefs.GetString(headPhoto) != null && PlayerPrefs.GetString(headPhoto) != string.Empty)
         {
-            headImage.texture = Player.Instance.GetNativeFile(oldHeadPhoto);
+            headImage.texture = Player.Instance.GetNativeFile(headPath);
         }
         else
         {
