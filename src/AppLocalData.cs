@@ -343,8 +343,8 @@ public class AppLocalData:MonoBehaviour
 
     void GetModelInfo()
     {
-        SceneController sceneCtroller = gameObject.GetComponent<SceneController>() as SceneController;
-        List<ModelsEditorData> models = sceneCtroller.modelsManager.models;
+        SceneController sceneController = gameObject.GetComponent<SceneController>();
+        List<ModelsEditorData> models = sceneController.modelsManager.models;
         for (int i = 0; i < models.Count; i++)
         {
             string name = models[i].prefab.name;
