@@ -37,9 +37,9 @@ public class NoticeInfoController : MonoBehaviour
         nameText.text = noticeData.operatorUserModel.nickname;//名字
         // Type 2 is a comment notice: its text and post are fetched from the server, and only it
         // shows the post link and reply button.
-        ShowObj.SetActive(noticeData.type == 2);//点击展示秀场跳转是否可见
+        ShowObj.SetActive(noticeData.type == (int)NoticeType.Comment);//点击展示秀场跳转是否可见
         
-        if (noticeData.type == 2)
+        if (noticeData.type == (int)NoticeType.Comment)
         {//评论通知
             StartCoroutine(GetNoticeInfoData());
             replyBtn.gameObject.SetActive(true);
@@ -121,9 +121,9 @@ public class NoticeInfoController : MonoBehaviour
         }
         else if (webRequest.responseCode == 200)
         {//请求成功请求
-            string good = webRequest.downloadHandler.text;//获取服务器返回的结果
+            string dataJson = webRequest.downloadHandler.text;//获取服务器返回的结果
             ShowInfoResultData data = new ShowInfoResultData();
-            JsonUtility.FromJsonOverwrite(good, data);//将结果转成对象
+            JsonUtility.FromJsonOverwrite(dataJson, data);//将结果转成对象
             if (data.status == 0)
             {//逻辑：0成功 -1登录失败或已过期 1无法请求
                 showInfoData = data.result;
@@ -148,9 +148,9 @@ public class NoticeInfoController : MonoBehaviour
         }
         else if (webRequest.responseCode == 200)
         {//请求成功请求
-            string good = webRequest.downloadHandler.text;//获取服务器返回的结果
+            string dataJson = webRequest.downloadHandler.text;//获取服务器返回的结果
             ReplyCommentData data = new ReplyCommentData();
-            JsonUtility.FromJsonOverwrite(good, data); //将结果转成对象
+            JsonUtility.FromJsonOverwrite(dataJson, data); //将结果转成对象
             if (data.status == 0)
             {//逻辑：0成功 -1登录失败或已过期 1无法请求
                 commentData = data.result;
