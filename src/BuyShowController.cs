@@ -37,9 +37,9 @@ public class BuyShowController : MonoBehaviour {
     private void Start()
     {
         InitView();
-        // Infoindex is still 0 here, so this asks for page 0, but GetBuyerShowIngo forces page 1
+        // Infoindex is still 0 here, so this asks for page 0, but GetBuyerShowInfo forces page 1
         // whenever isCreate is true.
-        StartCoroutine(GetBuyerShowIngo(Infoindex / 5));
+        StartCoroutine(GetBuyerShowInfo(Infoindex / 5));
         showGameObj = newestObj;
         showGameObj.SetActive(true);
     }
@@ -60,7 +60,7 @@ public class BuyShowController : MonoBehaviour {
             isWait = true;
             // Infoindex counts loaded posts in pages of five, so 10 posts gives page 10 / 5 + 1 =
             // 3, in the sort order of the list shown (AisNewest, set by its last request).
-            StartCoroutine(GetBuyerShowIngo(Infoindex / 5 + 1, false, AisNewest));
+            StartCoroutine(GetBuyerShowInfo(Infoindex / 5 + 1, false, AisNewest));
 
         }
     }
@@ -141,12 +141,12 @@ public class BuyShowController : MonoBehaviour {
     /// Retry handler for the error tip; it repeats the last request using the arguments saved in
     /// Aindex, AisCreate and AisNewest.
     /// </summary>
-    void AgainGetBuyerShowIngo()
+    void AgainGetBuyerShowInfo()
     {
-        StartCoroutine(GetBuyerShowIngo(Aindex, AisCreate, AisNewest));
+        StartCoroutine(GetBuyerShowInfo(Aindex, AisCreate, AisNewest));
     }
 
-    IEnumerator GetBuyerShowIngo(int index, bool isCreate = true, bool isNewest = true)
+    IEnumerator GetBuyerShowInfo(int index, bool isCreate = true, bool isNewest = true)
     {
         if (isCreate)
         {
@@ -186,7 +186,7 @@ public class BuyShowController : MonoBehaviour {
         // On failure isWait stays true, so scrolling cannot load more until a retry succeeds.
         if (webRequest.isNetworkError || webRequest.isHttpError)
         {
-            UIManager.Instance.OpenBtnTips("网络断开连接！", AgainGetBuyerShowIngo, false);
+            UIManager.Instance.OpenBtnTips("网络断开连接！", AgainGetBuyerShowInfo, false);
         }
         else
         {
@@ -230,7 +230,7 @@ public class BuyShowController : MonoBehaviour {
     {
         // Page 1 with isCreate true clears the list and reloads sorted by newest; hot does the
         // same without the newest flag.
-        StartCoroutine(GetBuyerShowIngo(1));
+        StartCoroutine(GetBuyerShowInfo(1));
         showGameObj.SetActive(false);
         showGameObj = newestObj;
         showGameObj.SetActive(true);
@@ -238,7 +238,7 @@ public class BuyShowController : MonoBehaviour {
 
     public void OnClickHotBtn()
     {
-        StartCoroutine(GetBuyerShowIngo(1, true, false));
+        StartCoroutine(GetBuyerShowInfo(1, true, false));
         showGameObj.SetActive(false);
         showGameObj = hotObj;
         showGameObj.SetActive(true);

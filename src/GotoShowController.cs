@@ -141,8 +141,8 @@ public class GotoShowController : MonoBehaviour
 
         Infoindex = index;
 
-        screenshotFront.SetImgaeInfo(orderInfo.customizationAppIndentSubsidiarySyrevikModels[index].screenshotFront, false);
-        screenshotVerso.SetImgaeInfo(orderInfo.customizationAppIndentSubsidiarySyrevikModels[index].screenshotVerso, false);
+        screenshotFront.SetImageInfo(orderInfo.customizationAppIndentSubsidiarySyrevikModels[index].screenshotFront, false);
+        screenshotVerso.SetImageInfo(orderInfo.customizationAppIndentSubsidiarySyrevikModels[index].screenshotVerso, false);
 
         // A toggle calls back with isCreate false, so switching items never adds duplicate
         // toggles.

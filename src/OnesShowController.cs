@@ -238,7 +238,7 @@ public class OnesShowController : MonoBehaviour
         obj.transform.localScale = Vector3.one;
         obj.SetActive(true);
         SetImage controller = obj.transform.GetComponentInChildren<SetImage>();
-        controller.SetImgaeInfo(url, true);
+        controller.SetImageInfo(url, true);
     }
     public void OnClickPraiseBtn()
     {

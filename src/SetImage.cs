@@ -10,7 +10,7 @@ public class SetImage : MonoBehaviour
     private RawImage rawImage;
 
 
-    public void SetImgaeInfo(string url,bool isChangeRect = false)
+    public void SetImageInfo(string url,bool isChangeRect = false)
     {
         rawImage = gameObject.GetComponent<RawImage>();
         // An empty url leaves the image as it is.
@@ -21,7 +21,7 @@ public class SetImage : MonoBehaviour
             {
                 if(isChangeRect)
                 {
-                    ChangeIamgeSize(Player.Instance.OrderModelDic[url]);
+                    ChangeImageSize(Player.Instance.OrderModelDic[url]);
                     
                     ObserverNotificationCenter.Instance.PostNotify("AddList", Player.Instance.OrderModelDic[url]);
                 }
@@ -62,12 +62,12 @@ public class SetImage : MonoBehaviour
 
         if (isChangeRect)
         {
-            ChangeIamgeSize(texture2D);
+            ChangeImageSize(texture2D);
         }
         rawImage.texture = texture2D;
     }
 
-    private void ChangeIamgeSize(Texture2D t)
+    private void ChangeImageSize(Texture2D t)
     {
         // Keeps the aspect ratio at a fixed height of 618, e.g. 800x600 gives width 824.
         float ratio = 1.0f * t.width / t.height;

@@ -144,7 +144,7 @@ public class ShowInfoController : MonoBehaviour
         go.transform.localScale = Vector3.one;
         go.SetActive(true);
         SetImage img = go.transform.GetComponentInChildren<SetImage>();
-        img.SetImgaeInfo(url, true);
+        img.SetImageInfo(url, true);
     }
     #endregion
 
