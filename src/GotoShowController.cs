@@ -164,11 +164,11 @@ public class GotoShowController : MonoBehaviour
                 {
                     if (b)
                     {
-                        int inde = int.Parse(toggle.name);
+                        int itemIndex = int.Parse(toggle.name);
 
-                        Debug.LogError(inde);
+                        Debug.LogError(itemIndex);
 
-                        OnClickGotoShowBtn(info, inde, false);
+                        OnClickGotoShowBtn(info, itemIndex, false);
                     }
                 });
             }
@@ -200,12 +200,12 @@ public class GotoShowController : MonoBehaviour
         UIManager.Instance.CloseUI(GlobalConstant.UIName.GotoShowCanvas);
     }
 
-    List<string> imgBcakList = new List<string>();
+    List<string> uploadedUrlList = new List<string>();
 
     public void OnClickReportBtn()
     {
         // Cleared first, because the count of returned URLs decides when the comment is sent.
-        imgBcakList.Clear();
+        uploadedUrlList.Clear();
         UIManager.Instance.OpenUI(GlobalConstant.UIName.WaitCanvas);
 
 
@@ -247,10 +247,10 @@ public class GotoShowController : MonoBehaviour
             {
                 // URLs are added in response order, which can differ from the order the photos
                 // were picked.
-                imgBcakList.Add(data.result);
+                uploadedUrlList.Add(data.result);
                 // The comment is only sent when every upload has succeeded. A failed upload goes
                 // to the retry prompt; a refused one closes the wait screen and shows why.
-                if (imgBcakList.Count == imgList.Count)
+                if (uploadedUrlList.Count == imgList.Count)
                 {
                     StartCoroutine(CommentReport());
                 }
@@ -274,11 +274,11 @@ public class GotoShowController : MonoBehaviour
         formData.AddField("screenshotVerso", info.customizationAppIndentSubsidiarySyrevikModels[Infoindex].screenshotVerso);
         formData.AddField("indentSubsidiaryId", info.customizationAppIndentSubsidiarySyrevikModels[Infoindex].id);
         formData.AddField("model3dId", info.customizationAppIndentSubsidiarySyrevikModels[Infoindex].modelId);
-        for (int i = 0; i < imgBcakList.Count; i++)
+        for (int i = 0; i < uploadedUrlList.Count; i++)
         {
             // The photo URLs are sent as picture1, picture2 and so on, numbered from one.
             string index = "picture" + (i + 1);
-            formData.AddField(index, imgBcakList[i]);
+            formData.AddField(index, uploadedUrlList[i]);
         }
 
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.Comment, formData);

@@ -205,9 +205,9 @@ public class OnesCommentCanvasController : MonoBehaviour {
   private void OnClickPlayerCommentComment(params object[] obj) {
 
     replyData = obj[0] as CommentCommentData;
-    string placeHoder = string.Format("回复  {0}", replyData.userModel.nickname);
+    string placeholder = string.Format("回复  {0}", replyData.userModel.nickname);
     iscommentComment = false;
-    OpenCommentUI(placeHoder);
+    OpenCommentUI(placeholder);
   }
   public void OnClickSendBtn() {
 
@@ -254,10 +254,10 @@ public class OnesCommentCanvasController : MonoBehaviour {
       var dataJson = webRequest.downloadHandler.text;
       Debug.LogError(dataJson);
 
-      var m_Comment = new ReplyCommentCommentData();
-      JsonUtility.FromJsonOverwrite(dataJson, m_Comment);
+      var data = new ReplyCommentCommentData();
+      JsonUtility.FromJsonOverwrite(dataJson, data);
       // A refused reply keeps the input open and adds no row.
-      if (m_Comment.status != 0) yield break;
+      if (data.status != 0) yield break;
 
       total++;
       var commentCountText = total == 0 ? "未评论" : string.Format("共{0}条评论", total);
@@ -273,7 +273,7 @@ public class OnesCommentCanvasController : MonoBehaviour {
       Obj.SetActive(true);
       var comment = Obj.GetComponent<OnesCommentCommentController>();
       var commentCommentData = new CommentCommentData();
-      commentCommentData = m_Comment.result;
+      commentCommentData = data.result;
       commentCommentData.userModel = LoginController.userServerLoginData.result.user;
       // Only a reply to a reply names its target: the author of the reply answered.
       commentCommentData.toUserModel = type == 1 ? replyData.userModel : null;

@@ -105,8 +105,8 @@ public class OnesCommentController : MonoBehaviour {
     PraiseCountText.text = count.ToString();
   }
   private void Commentfresh(params object[] obj) {
-    var buysId = (int)obj[0];
-    if (buysId == commentData.id) {
+    var commentId = (int)obj[0];
+    if (commentId == commentData.id) {
       var content = obj[1].ToString();
       var cText = OnesCommentContent.text;
       // The first reply shown here un-hides the count area and overwrites the empty text; later

@@ -43,7 +43,7 @@ public class OnesShowController : MonoBehaviour
     private List<GameObject> CommentObjList = new List<GameObject>();
     private bool isclickSend = true;
     private bool hasNextPage = true;
-    private bool beginNextPge = false;
+    private bool beginNextPage = false;
     private bool isWait = false;
     private List<CommentData> list = new List<CommentData>();
     private int total;
@@ -84,10 +84,10 @@ public class OnesShowController : MonoBehaviour
     }
     public void ScrollViewValueChange(Vector2 pos)
     {
-        // Fires only at the bottom of the scroll, after LoadMoreComment has armed beginNextPge,
+        // Fires only at the bottom of the scroll, after LoadMoreComment has armed beginNextPage,
         // while the server reports more pages and no fetch is in flight. isWait blocks repeat
         // requests from the many value-change events of one scroll.
-        if (scrollRect.verticalNormalizedPosition <= 0 && hasNextPage && beginNextPge && !isWait)
+        if (scrollRect.verticalNormalizedPosition <= 0 && hasNextPage && beginNextPage && !isWait)
         {
             isWait = true;
             // Pages are 10 long and 1-based, so with 23 comments loaded this asks for page 3. When
@@ -266,9 +266,9 @@ public class OnesShowController : MonoBehaviour
     private void OnClickPlayerComment(params object[] obj)
     {
         playerCommentData = obj[0] as CommentData;
-        string name = string.Format("回复  {0}", playerCommentData.userModel.nickname);
+        string placeholder = string.Format("回复  {0}", playerCommentData.userModel.nickname);
         iscommentComment = true;
-        OpenCommentUI(name);
+        OpenCommentUI(placeholder);
     }
     public void OnClickSendBtn()
     {
@@ -391,7 +391,7 @@ public class OnesShowController : MonoBehaviour
     {
         if (hasNextPage)
         {
-            beginNextPge = true;
+            beginNextPage = true;
         }
     }
     private void SetCommentRect(params object[] obj)

@@ -99,15 +99,15 @@ public class ScrollViewListener : MonoBehaviour, IBeginDragHandler, IEndDragHand
         endDragPos = endDragPos > beginDragPos ? endDragPos + sensitivity : endDragPos - sensitivity;
         //得到当前位置或值  
         int tempPageValue = 0;
-        float templist = Mathf.Abs(listPageValue[tempPageValue] - endDragPos);
+        float nearestDistance = Mathf.Abs(listPageValue[tempPageValue] - endDragPos);
         // Picks the page stop nearest the adjusted position; on a tie the lower index is kept.
         for (int j = 1; j < listPageValue.Count; j++)
         {
-            float tle = Mathf.Abs(endDragPos - listPageValue[j]);
-            if (tle < templist)
+            float distance = Mathf.Abs(endDragPos - listPageValue[j]);
+            if (distance < nearestDistance)
             {
                 tempPageValue = j;
-                templist = tle;
+                nearestDistance = distance;
             }
         }
         //最终会使用Mathf.Lerp缓冲滑动到这个位置  
