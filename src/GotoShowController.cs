@@ -277,8 +277,7 @@ public class GotoShowController : MonoBehaviour
         for (int i = 0; i < uploadedUrlList.Count; i++)
         {
             // The photo URLs are sent as picture1, picture2 and so on, numbered from one.
-            string index = "picture" + (i + 1);
-            formData.AddField(index, uploadedUrlList[i]);
+            formData.AddField("picture" + (i + 1), uploadedUrlList[i]);
         }
 
         UnityWebRequest webRequest = UnityWebRequest.Post(GlobalConstant.URL.Comment, formData);

@@ -139,7 +139,7 @@ public class ShowInfoController : MonoBehaviour
     {
         if (url == null || url == string.Empty)
             return;
-        GameObject go = Instantiate(imagePre) as GameObject;
+        GameObject go = Instantiate(imagePre);
         go.transform.SetParent(photo);
         go.transform.localScale = Vector3.one;
         go.SetActive(true);
