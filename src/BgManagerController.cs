@@ -129,7 +129,7 @@ public class BgManagerController : ViewController
         {
             foreach (var t in ResourcesHelper.userTexturesList[path].textures.Values)
             {
-                Button bttn = Instantiate(backgroundBttnPrefab) as Button;
+                Button bttn = Instantiate(backgroundBttnPrefab);
                 bttn.transform.SetParent(parent.transform);
                 // SetParent keeps the world scale by default, so the local scale is reset to match
                 // the prefab.

@@ -164,7 +164,7 @@ public class ChoosePatternController : ViewController
         // Sticker items are left out of this menu; they are listed by LoadStickerPosition instead.
         if (AppLocalData.clothItemsData[menuItemId].isSticker == false)
         {
-            Button newBttn = Instantiate(clothItemMenuBttnPrefab) as Button;
+            Button newBttn = Instantiate(clothItemMenuBttnPrefab);
             newBttn.transform.SetParent(menuContent.transform);
             newBttn.transform.localScale = Vector3.one;
             newBttn.GetComponentInChildren<Text>().text = LanguageHelper.Traslate(AppLocalData.clothItemsData[menuItemId].title);
@@ -213,7 +213,7 @@ public class ChoosePatternController : ViewController
                 {
                     foreach (Texture2D t in ResourcesHelper.userTexturesList[path].textures.Values)
                     {
-                        Button newBttn = Instantiate(clothItemPictureBttnPrefab) as Button;
+                        Button newBttn = Instantiate(clothItemPictureBttnPrefab);
                         newBttn.transform.SetParent(ListContent.transform);
                         newBttn.transform.localScale = Vector3.one;
                         // Index 0 is expected to be the frame image and index 1 the picture; the
@@ -335,7 +335,7 @@ public class ChoosePatternController : ViewController
         yield return null;
         foreach (FabricInfoList j in list)
         {
-            Button newBttn = Instantiate(userFabricBttnPrefab) as Button;
+            Button newBttn = Instantiate(userFabricBttnPrefab);
             newBttn.transform.SetParent(ListContent.transform);
             newBttn.transform.localScale = Vector3.one;
             var t = newBttn.GetComponent<UserFabricController>();
@@ -745,7 +745,7 @@ public class ChoosePatternController : ViewController
 
     private void CreateCategBttn(StickerCateg aStickerCatg, bool isFirst = false)
     {
-        Button newBttn = Instantiate(clothItemMenuBttnPrefab) as Button;
+        Button newBttn = Instantiate(clothItemMenuBttnPrefab);
         newBttn.transform.SetParent(stickerMenuContent.transform);
         newBttn.transform.localScale = Vector3.one;
 
@@ -810,7 +810,7 @@ public class ChoosePatternController : ViewController
                 // Recent entries keep the item and category they were picked from, so the folder
                 // comes from the entry rather than the current selection.
                 string path = Path.Combine(AppLocalData.stickerSavedPath, Path.Combine(item.stickerPosicion.ToString(), ((int)item.stickerCateg).ToString()));
-                Button newBttn = Instantiate(stickerItemPictureBttnPrefab) as Button;
+                Button newBttn = Instantiate(stickerItemPictureBttnPrefab);
                 newBttn.transform.SetParent(patternContent3.transform);
                 newBttn.transform.localScale = Vector3.one;
 
@@ -847,7 +847,7 @@ public class ChoosePatternController : ViewController
         {
             foreach (Texture2D t in ResourcesHelper.userTexturesList[path].textures.Values)
             {
-                Button newBttn = Instantiate(stickerItemPictureBttnPrefab) as Button;
+                Button newBttn = Instantiate(stickerItemPictureBttnPrefab);
                 newBttn.transform.SetParent(patternContent3.transform);
                 newBttn.transform.localScale = Vector3.one;
 
@@ -871,7 +871,7 @@ public class ChoosePatternController : ViewController
 
     private void SetNoStickerBttn()
     {
-        Button newBttn = Instantiate(stickerItemPictureBttnPrefab) as Button;
+        Button newBttn = Instantiate(stickerItemPictureBttnPrefab);
         newBttn.transform.SetParent(patternContent3.transform);
         newBttn.transform.localScale = Vector3.one;
 
@@ -896,7 +896,7 @@ public class ChoosePatternController : ViewController
         {
             foreach (string file in files)
             {
-                Button newBttn = Instantiate(stickerItemPictureBttnPrefab) as Button;
+                Button newBttn = Instantiate(stickerItemPictureBttnPrefab);
                 newBttn.transform.SetParent(patternContent3.transform);
                 newBttn.transform.localScale = Vector3.one;
 
@@ -1005,7 +1005,7 @@ public class ChoosePatternController : ViewController
         {
             foreach (var item in AppStickers.instance.ServerPageResultList[pathKey].list)
             {
-                Button newBttn = Instantiate(stickerItemPictureBttnPrefab) as Button;
+                Button newBttn = Instantiate(stickerItemPictureBttnPrefab);
                 newBttn.transform.SetParent(patternContent3.transform);
                 newBttn.transform.localScale = Vector3.one;
                 StartCoroutine(CreateStickerObjFromServer(item.picture, newBttn, item.id, pathKey));
