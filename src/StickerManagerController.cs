@@ -199,15 +199,15 @@ public class StickerManagerController : MonoBehaviour
     void GetStickersFromUserFolder(StickerCateg astickerCateg)
     {
         //都是最终的贴图储存路径
-        string pathTest = Path.Combine(AppLocalData.stickerSavedPath, Path.Combine(AppLocalData.currClothItemId.ToString(), ((int)astickerCateg).ToString()));
+        string stickerPath = Path.Combine(AppLocalData.stickerSavedPath, Path.Combine(AppLocalData.currClothItemId.ToString(), ((int)astickerCateg).ToString()));
         //每回点击刷新按钮先清空内容框里的按钮
         StopFolderLoading();
         ClearContentObjects(stickerListContent);
         //如果储存路径存在 并且ResourcesHelper中的userTexturesList不为空
-        if (ResourcesHelper.userTexturesList.ContainsKey(pathTest) && ResourcesHelper.userTexturesList[pathTest].textures.Count > 0)
+        if (ResourcesHelper.userTexturesList.ContainsKey(stickerPath) && ResourcesHelper.userTexturesList[stickerPath].textures.Count > 0)
         {
             //调用之前转化成图片贴图的值
-            foreach (var item in ResourcesHelper.userTexturesList[pathTest].textures.Values)
+            foreach (var item in ResourcesHelper.userTexturesList[stickerPath].textures.Values)
             {
                 GameObject newObj = Instantiate(stickerPicturePrefab);
                 newObj.transform.SetParent(stickerListContent.transform);
@@ -228,7 +228,7 @@ public class StickerManagerController : MonoBehaviour
         else
         {
             //从贴图储存路径读取贴图
-            folderLoading = StartCoroutine(SetStickerBttnFromFolder(pathTest));
+            folderLoading = StartCoroutine(SetStickerBttnFromFolder(stickerPath));
         }
     }
 
@@ -265,7 +265,7 @@ public class StickerManagerController : MonoBehaviour
         }
     }
 
-    void SetNewObjectValuessss(GameObject newObj, int stickerId, Texture2D texture, bool isSavedLocally = true)
+    void SetNewObjectValues(GameObject newObj, int stickerId, Texture2D texture, bool isSavedLocally = true)
     {
         if (newObj != null)
         {
@@ -410,12 +410,12 @@ public class StickerManagerController : MonoBehaviour
     /// <summary>
     /// 获取到服务器上的贴图
     /// </summary>
-    /// <param name="loadFirtsPage"></param>
-    void LoadStickerByPage(bool loadFirtsPage = true)
+    /// <param name="loadFirstPage"></param>
+    void LoadStickerByPage(bool loadFirstPage = true)
     {
         ClearContentObjects(stickerListContent);
         stickerScrollRect.verticalNormalizedPosition = 1;
-        if (loadFirtsPage || !AppStickers.instance.ServerPageResultList.ContainsKey(AppLocalData.GetStickerPath()))
+        if (loadFirstPage || !AppStickers.instance.ServerPageResultList.ContainsKey(AppLocalData.GetStickerPath()))
         {
             AppStickers.instance.GetStickersInfoByPage(AppLocalData.currStickerCateg, 1, 7, GlobalConstant.NtName.StickerByPageCallback);
         }
@@ -433,8 +433,8 @@ public class StickerManagerController : MonoBehaviour
     /// <param name="obj"></param>
     void StickerFromServerCallback(object[] obj)
     {
-        string aRersultKey = (string)obj[0];
-        SetStickersFromServer(aRersultKey);
+        string resultKey = (string)obj[0];
+        SetStickersFromServer(resultKey);
     }
 
     /// <summary>
@@ -502,8 +502,8 @@ public class StickerManagerController : MonoBehaviour
 
     void StickerByPageCallback(object[] obj)
     {
-        string aRersultKey = (string)obj[0];
-        SetStickersByPage(aRersultKey);
+        string resultKey = (string)obj[0];
+        SetStickersByPage(resultKey);
     }
 
     /// <summary>
