@@ -218,19 +218,19 @@ public class ChoosePatternController : ViewController
                         newBttn.transform.localScale = Vector3.one;
                         // Index 0 is expected to be the frame image and index 1 the picture; the
                         // prefab must keep its Image children in that order.
-                        Image[] i = newBttn.GetComponentsInChildren<Image>();
-                        if (i != null)
+                        Image[] images = newBttn.GetComponentsInChildren<Image>();
+                        if (images != null)
                         {
                             if (strSelected == t.name)
                             {
-                                i[0].sprite = selectedEdge;
+                                images[0].sprite = selectedEdge;
                                 m_currListBttn = newBttn;
                             }
                             else
                             {
-                                i[0].sprite = unSelectedEdge;
+                                images[0].sprite = unSelectedEdge;
                             }
-                            i[1].sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+                            images[1].sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
                         }
                         newBttn.onClick.AddListener(() =>
                         {
@@ -333,17 +333,17 @@ public class ChoosePatternController : ViewController
         // Waits one frame so the children destroyed by ClearContentObjects are gone before new
         // buttons are added, since Destroy only takes effect at frame end.
         yield return null;
-        foreach (FabricInfoList j in list)
+        foreach (FabricInfoList fabric in list)
         {
             Button newBttn = Instantiate(userFabricBttnPrefab);
             newBttn.transform.SetParent(ListContent.transform);
             newBttn.transform.localScale = Vector3.one;
-            var t = newBttn.GetComponent<UserFabricController>();
-            t.t = j;
+            var userFabric = newBttn.GetComponent<UserFabricController>();
+            userFabric.t = fabric;
         }
     }
 
-    private IEnumerator SetFabriceInfo(Button newBttn, string str)
+    private IEnumerator SetFabricInfo(Button newBttn, string str)
     {
         yield return null;
         // Turns the button around and shows its fourth child only when its fabric is the one in
@@ -539,16 +539,16 @@ public class ChoosePatternController : ViewController
         modelsManager.ResetModelPosition();
         // An existing design keeps its preview name so the new screenshot replaces the old
         // preview; a new design gets a fresh name for a 1024 by 1024 image.
-        string sreenShotName = AppLocalData.designData.ContainsKey(AppLocalData.currDesignId) ? AppLocalData.designData[AppLocalData.currDesignId].previewName : ScreenShot.ScreenShotName(1024, 1024);
-        this.TakeScreenShot("designSreenShot", sreenShotName, 1024, 1024);
+        string screenShotName = AppLocalData.designData.ContainsKey(AppLocalData.currDesignId) ? AppLocalData.designData[AppLocalData.currDesignId].previewName : ScreenShot.ScreenShotName(1024, 1024);
+        this.TakeScreenShot("designSreenShot", screenShotName, 1024, 1024);
         // Relies on TakeScreenShot having filled LastScreenShot; if the screenshot camera is null
         // no shot is taken and the previous LastScreenShot is reused.
         Texture2D t = ScreenShot.LastScreenShot;
-        t.name = sreenShotName;
+        t.name = screenShotName;
         // Apply uploads the texture to the GPU before it is handed to the preview cache.
         t.Apply();
         ResourcesHelper.AddUserTexture(AppLocalData.designPreviewSavePath, t);
-        modelsManager.SaveDesign(sreenShotName);
+        modelsManager.SaveDesign(screenShotName);
         UIManager.Instance.OpenTipsUI("保存成功");
     }
 
@@ -556,8 +556,8 @@ public class ChoosePatternController : ViewController
     /// 点击列表中的图片执行的方法
     /// </summary>
     /// <param name="clothItemId"></param>
-    /// <param name="clotItemname"></param>
-    private void OnClothItemBttnClick(int clothItemId, string clotItemname, Button newSelectedBttn)
+    /// <param name="clothItemName"></param>
+    private void OnClothItemBttnClick(int clothItemId, string clothItemName, Button newSelectedBttn)
     {
         if (m_currListBttn != null)
         {
@@ -568,10 +568,10 @@ public class ChoosePatternController : ViewController
         newSelectedBttn.GetComponentInChildren<Image>().sprite = selectedEdge;
         m_currListBttn = newSelectedBttn;
         //切换布片
-        modelsManager.SwapClothItem(clothItemId, clotItemname);
+        modelsManager.SwapClothItem(clothItemId, clothItemName);
         //布片旋转
         float trunAngle = AppLocalData.clothItemsData[clothItemId].trunAngle;
-        modelsManager.RotateModel(trunAngle, clotItemname);
+        modelsManager.RotateModel(trunAngle, clothItemName);
         //设置镜头移动
         float v = AppLocalData.clothItemsData[clothItemId].move;
 
@@ -931,14 +931,14 @@ public class ChoosePatternController : ViewController
         }
         else
         {
-            string path1 = Path.GetDirectoryName(path);
+            string folderPath = Path.GetDirectoryName(path);
             texture.name = Path.GetFileNameWithoutExtension(path);
             // Compression is done after loading, so the cached and shown texture is the compressed
             // one.
             texture.Compress(true);
             if (addToUserTextures == true)
             {
-                ResourcesHelper.AddUserTexture(path1, texture);
+                ResourcesHelper.AddUserTexture(folderPath, texture);
             }
             // The button may have been destroyed by a list change while the file was loading.
             if (newBttn != null)
@@ -1113,10 +1113,10 @@ public class ChoosePatternController : ViewController
     {
         GameObject g = UIManager.Instance.OpenUI(GlobalConstant.UIName.DetailsCanva);
         DetailsCanvasController t = g.GetComponent<DetailsCanvasController>();
-        string pxx = AppLocalData.modelsData[AppLocalData.currModelId].ModelName;
+        string modelName = AppLocalData.modelsData[AppLocalData.currModelId].ModelName;
         // The first four characters of ModelName are read as an integer size; a shorter name or
         // non-digit characters throws.
-        int size = int.Parse(pxx.Substring(0, 4));
+        int size = int.Parse(modelName.Substring(0, 4));
         t.SetSizePhoto(size);
     }
 
