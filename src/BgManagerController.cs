@@ -111,11 +111,11 @@ public class BgManagerController : ViewController
     {
         if (defaultBGContent != null)
         {
-            string resourdepath = "background/default";
+            string resourcePath = "background/default";
             // Must run before InstantiateBttn, which builds buttons only for paths already present
             // in ResourcesHelper.userTexturesList.
-            ResourcesHelper.LoadAllResourseTexture(resourdepath);
-            InstantiateBttn(defaultBGContent, resourdepath);
+            ResourcesHelper.LoadAllResourseTexture(resourcePath);
+            InstantiateBttn(defaultBGContent, resourcePath);
         }
     }
 
