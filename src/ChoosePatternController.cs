@@ -323,8 +323,7 @@ public class ChoosePatternController : ViewController
     {
         if (userFabricBttnPrefab != null && ListContent != null)
         {
-            List<FabricInfoList> t = Player.Instance.GetModeFabric("fml" + menuId, AppLocalData.currClothType.ToString());
-            StartCoroutine(CreateFabricBtn(t));
+            StartCoroutine(CreateFabricBtn(Player.Instance.GetModeFabric("fml" + menuId, AppLocalData.currClothType.ToString())));
         }
     }
 
@@ -591,8 +590,7 @@ public class ChoosePatternController : ViewController
         LoadDetailsClothItems(menuItemId);
         //设置款式按钮
         aBttn.transform.GetChild(1).gameObject.SetActive(true);
-        Text text = aBttn.GetComponentInChildren<Text>();
-        text.color = m_SelectedColor;
+        aBttn.GetComponentInChildren<Text>().color = m_SelectedColor;
         AppLocalData.currClothItemId = menuItemId;
     }
 

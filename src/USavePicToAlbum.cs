@@ -40,7 +40,6 @@ class USavePicToAlbumUnsupported : IUSavePicToAlbum
 {	
 	public void SavePictureToAlbum(string filename) 
 	{
-		string msg = "USavePicToAlbum is not supported on this platform.";
-		Debug.Log (msg);
+		Debug.Log ("USavePicToAlbum is not supported on this platform.");
 	}
 }
