@@ -111,11 +111,11 @@ public class BgManagerController : ViewController
     {
         if (defaultBGContent != null)
         {
-            string resourdepath = "background/default";
+            string resourcePath = "background/default";
             // Must run before InstantiateBttn, which builds buttons only for paths already present
             // in ResourcesHelper.userTexturesList.
-            ResourcesHelper.LoadAllResourseTexture(resourdepath);
-            InstantiateBttn(defaultBGContent, resourdepath);
+            ResourcesHelper.LoadAllResourseTexture(resourcePath);
+            InstantiateBttn(defaultBGContent, resourcePath);
         }
     }
 
@@ -129,7 +129,7 @@ public class BgManagerController : ViewController
         {
             foreach (var t in ResourcesHelper.userTexturesList[path].textures.Values)
             {
-                Button bttn = Instantiate(backgroundBttnPrefab) as Button;
+                Button bttn = Instantiate(backgroundBttnPrefab);
                 bttn.transform.SetParent(parent.transform);
                 // SetParent keeps the world scale by default, so the local scale is reset to match
                 // the prefab.
