@@ -211,7 +211,7 @@ public class ModelsManager : MonoBehaviour
             }
         }
     }
-    private void InstatiateModel(int modelID)
+    private void InstantiateModel(int modelID)
     {
         // Any earlier instance in the pool for this id is replaced. ClearCurrDesign destroys the
         // old GameObject, but the pool keeps the newest reference.
@@ -239,7 +239,7 @@ public class ModelsManager : MonoBehaviour
 
         if (AppLocalData.designData.ContainsKey(designID))
         {
-            this.InstatiateModel(AppLocalData.currModelId);
+            this.InstantiateModel(AppLocalData.currModelId);
             this.GetModelRenders(false);
             //先加载过款面料
             if (modelRenders.Count > 0)
@@ -307,7 +307,7 @@ public class ModelsManager : MonoBehaviour
         }
         else
         {
-            InstatiateModel(AppLocalData.currModelId);
+            InstantiateModel(AppLocalData.currModelId);
             Texture2D texture = models[AppLocalData.currModelId].defaultTexture;
             ChangeCurrentModelTexture(texture);
             string luoKouUrl = Player.Instance.GetLuokouTexture(texture.name);
@@ -347,7 +347,7 @@ public class ModelsManager : MonoBehaviour
             Renderer[] clothItemRenders_D = modelPool[AppLocalData.currModelId].GetComponentsInChildren<Renderer>();
             if (clothItemRenders_D != null)
             {
-                string[] textrueNames = new string[clothItemRenders_D.Length];
+                string[] textureNames = new string[clothItemRenders_D.Length];
                 // The arrays are sized to all renderers found. Entries for renderers without
                 // materials stay null or 0, so indexes stay aligned with the renderer order.
                 string[] clothItems = new string[clothItemRenders_D.Length];
@@ -362,7 +362,7 @@ public class ModelsManager : MonoBehaviour
                 {
                     if (clothItemRenders_D[i].materials.Length > 0)
                     {
-                        textrueNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
+                        textureNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
                         clothItems[i] = (clothItemRenders_D[i].name);
 
                         textureScaleX[i] = (clothItemRenders_D[i].material.mainTextureScale.x);
@@ -376,7 +376,7 @@ public class ModelsManager : MonoBehaviour
                 }
                 if (AppLocalData.designData.ContainsKey(AppLocalData.currDesignId))//修改设计
                 {
-                    AppLocalData.designData[AppLocalData.currDesignId].textures = textrueNames;
+                    AppLocalData.designData[AppLocalData.currDesignId].textures = textureNames;
                     AppLocalData.designData[AppLocalData.currDesignId].clothItems = clothItems;
                     AppLocalData.designData[AppLocalData.currDesignId].colorR = colorR;
                     AppLocalData.designData[AppLocalData.currDesignId].colorG = colorG;
@@ -397,7 +397,7 @@ public class ModelsManager : MonoBehaviour
                         clothType = (int)AppLocalData.currClothType,
                         idCategory = AppLocalData.currCategoryId,
                         idModel = AppLocalData.currModelId,//根据当前服装类型决定模型的id
-                        textures = textrueNames,
+                        textures = textureNames,
                         clothItems = clothItems,
                         colorR = colorR,
                         colorB = colorB,
@@ -426,7 +426,7 @@ public class ModelsManager : MonoBehaviour
         {
             return null;
         }
-        string[] textrueNames = new string[clothItemRenders_D.Length];
+        string[] textureNames = new string[clothItemRenders_D.Length];
         string[] clothItems = new string[clothItemRenders_D.Length];
 
         List<string> details = new List<string>();
@@ -434,7 +434,7 @@ public class ModelsManager : MonoBehaviour
         {
             if (clothItemRenders_D[i].materials.Length > 0)
             {
-                textrueNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
+                textureNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
                 clothItems[i] = (clothItemRenders_D[i].name);
                 // A detail is either a renderer whose parent is tagged "detail", or one whose
                 // grandparent is. In the grandparent case the parent's name is added, once per run
@@ -458,7 +458,7 @@ public class ModelsManager : MonoBehaviour
 
         OrderModelInfoData data = new OrderModelInfoData
         {
-            textures = textrueNames,
+            textures = textureNames,
             clothItems = clothItems,
             previewName = aPreviewName,
             details = details,
