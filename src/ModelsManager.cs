@@ -121,9 +121,9 @@ public class ModelsManager : MonoBehaviour
             if (luoKouUrl != string.Empty)
             {
                 string luoKouMd5 = CacheImage.GetMD5WithString(ref luoKouUrl);
-                CacheImage.Cache(Player.Instance, (t2) =>
+                CacheImage.Cache(Player.Instance, (luoKouTexture) =>
                 {
-                    SetLuoKou(t2);
+                    SetLuoKou(luoKouTexture);
                 }, luoKouUrl).DownLoad(luoKouUrl, luoKouMd5);
             }
             this.FabricName = texture.name;
@@ -288,8 +288,8 @@ public class ModelsManager : MonoBehaviour
                         // null and .name throws.
                         if (AppStickers.instance.StickersInfoById.Count > 0 && AppStickers.instance.TextureIsSticker(textureName))
                         {
-                            Transform trans1 = modelRenders[clothItemName].transform.parent;
-                            foreach (Transform t in trans1)
+                            Transform partParent = modelRenders[clothItemName].transform.parent;
+                            foreach (Transform t in partParent)
                             {
                                 string childrenName = t.gameObject.GetComponent<Renderer>().name;
                                 AppStickers.instance.GetStickerTexture(AppStickers.instance.StickersInfoById[textureName].LocalStickerPath, textureName, childrenName);
@@ -312,9 +312,9 @@ public class ModelsManager : MonoBehaviour
             ChangeCurrentModelTexture(texture);
             string luoKouUrl = Player.Instance.GetLuokouTexture(texture.name);
             string luoKouMd5 = CacheImage.GetMD5WithString(ref luoKouUrl);
-            CacheImage.Cache(Player.Instance, (t2) =>
+            CacheImage.Cache(Player.Instance, (luoKouTexture) =>
             {
-                SetLuoKou(t2);
+                SetLuoKou(luoKouTexture);
             }, luoKouUrl).DownLoad(luoKouUrl, luoKouMd5);
         }
         Debug.LogError("StickerCount=" + StickerCount);
@@ -956,11 +956,11 @@ public class ModelsManager : MonoBehaviour
             if (compt != null)
             {
                 compt.gameObject.SetActive(isActive);
-                Texture t2ds = Resources.Load<Texture>(path);
+                Texture texture = Resources.Load<Texture>(path);
                 for (int i = 0; i < compt.childCount; i++)
                 {
                     Renderer rendererCompt = compt.GetChild(i).GetComponent<Renderer>();
-                    rendererCompt.material.mainTexture = t2ds;
+                    rendererCompt.material.mainTexture = texture;
                 }
             }
         }
@@ -989,8 +989,8 @@ public class ModelsManager : MonoBehaviour
                 compt.gameObject.SetActive(isActive);
                 if (t != null)
                 {
-                    int count1 = compt.childCount;
-                    for (int i = 0; i < count1; i++)
+                    int childCount = compt.childCount;
+                    for (int i = 0; i < childCount; i++)
                     {
                         Renderer rendererCompt = compt.GetChild(i).GetComponent<Renderer>();
                         rendererCompt.material.mainTexture = t;
