@@ -104,8 +104,7 @@ public class ModelsManager : MonoBehaviour
     /// </summary>
     private void ChangeTexture(object[] obj)
     {
-        Texture2D t2d = obj[0] as Texture2D;
-        this.ChangeCurrentModelTexture(t2d);
+        this.ChangeCurrentModelTexture(obj[0] as Texture2D);
     }
 
     public void ChangeCurrentModelTexture(Texture2D texture)
@@ -467,9 +466,7 @@ public class ModelsManager : MonoBehaviour
 
         // Uses JsonUtility, so only fields it can serialise on OrderModelInfoData appear in the
         // exported JSON.
-        string json = JsonUtility.ToJson(data);
-
-        return json;
+        return JsonUtility.ToJson(data);
     }
 
     public void ClearCurrDesign()
