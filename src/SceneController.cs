@@ -84,7 +84,7 @@ public class SceneController : MonoBehaviour
     public event System.Action BeforeSceneUnload;
     public event System.Action AfterSceneLoad;
 
-    GameObject choosePatterView;
+    GameObject choosePatternView;
 
     public GameObject ZhuCanvas;
 
@@ -260,10 +260,10 @@ public class SceneController : MonoBehaviour
         {
             // The pattern view prefab is created only once and kept until SwitchToMainMenu
             // destroys it and sets the field back to null.
-            if (choosePatterView == null)
+            if (choosePatternView == null)
             {
                 GameObject prefab = Resources.Load<GameObject>(sceneName);
-                choosePatterView = Instantiate(prefab);
+                choosePatternView = Instantiate(prefab);
                 UIManager.Instance.CloseUI(GlobalConstant.UIName.MenuCanvas);
             }
         }
@@ -387,8 +387,8 @@ public class SceneController : MonoBehaviour
         // In magazine mode the menus stay hidden so the magazine canvas is not covered.
         SetActiveAllMenu(!isMagazine);
 
-        Destroy(choosePatterView);
-        choosePatterView = null;
+        Destroy(choosePatternView);
+        choosePatternView = null;
         yield return null;
         // The current view is set only after the pattern view is gone, so checks for
         // ChoosePatternView stay true until then.
