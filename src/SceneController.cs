@@ -976,24 +976,24 @@ public class SceneController : MonoBehaviour
     {
         // The render target is fixed at 512x512, so the rect passed in must fit inside 512x512 or
         // ReadPixels reads outside the texture.
-        RenderTexture rt2 = new RenderTexture(512, 512, 30);
-        rt2.antiAliasing = 8;
-        c.targetTexture = rt2;
+        RenderTexture rt = new RenderTexture(512, 512, 30);
+        rt.antiAliasing = 8;
+        c.targetTexture = rt;
         c.Render();
         // ReadPixels reads from RenderTexture.active, so the render target has to be made active
         // before reading and cleared afterwards, or later rendering would keep drawing into it.
-        RenderTexture.active = rt2;
-        Texture2D tex2 = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-        tex2.ReadPixels(r, 0, 0);
-        tex2.Apply();
+        RenderTexture.active = rt;
+        Texture2D tex = new Texture2D(512, 512, TextureFormat.ARGB32, false);
+        tex.ReadPixels(r, 0, 0);
+        tex.Apply();
 
         c.targetTexture = null;
         RenderTexture.active = null;
-        GameObject.Destroy(rt2);
+        GameObject.Destroy(rt);
         // Encoding happens after the camera and active target are reset, so it works from the
         // copied Texture2D and not from the destroyed RenderTexture.
-        byte[] bytes = tex2.EncodeToPNG();
-        GameObject.Destroy(tex2);
+        byte[] bytes = tex.EncodeToPNG();
+        GameObject.Destroy(tex);
         StartCoroutine(SendPicture(bytes, front));
     }
 
@@ -1003,19 +1003,19 @@ public class SceneController : MonoBehaviour
     /// </summary>
     public Texture2D GetCaptureScreen()
     {
-        RenderTexture rt2 = new RenderTexture(512, 512, 30);
-        rt2.antiAliasing = 8;
-        photoCam[0].targetTexture = rt2;
+        RenderTexture rt = new RenderTexture(512, 512, 30);
+        rt.antiAliasing = 8;
+        photoCam[0].targetTexture = rt;
         photoCam[0].Render();
-        RenderTexture.active = rt2;
-        Texture2D tex2 = new Texture2D(512, 512, TextureFormat.ARGB32, false);
-        tex2.ReadPixels(photoCam[0].pixelRect, 0, 0);
-        tex2.Apply();
+        RenderTexture.active = rt;
+        Texture2D tex = new Texture2D(512, 512, TextureFormat.ARGB32, false);
+        tex.ReadPixels(photoCam[0].pixelRect, 0, 0);
+        tex.Apply();
 
         photoCam[0].targetTexture = null;
         RenderTexture.active = null;
-        GameObject.Destroy(rt2);
-        return tex2;
+        GameObject.Destroy(rt);
+        return tex;
     }
 
     IEnumerator SendPicture(byte[] bytes, bool front)
