@@ -355,7 +355,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             selectBtn.SetActive(true);
             add = 0;
         }
-        if (ClothID == 3 || ClothID == 5)
+        if (ClothID == (int)ClothType.zhentou || ClothID == (int)ClothType.xifu)
         {
             nanBtn.gameObject.SetActive(false);
             nvBtn.gameObject.SetActive(false);

@@ -495,8 +495,7 @@ public class SceneController : MonoBehaviour
 
     public void OnLoadXiFu(int index) // 西服
     {
-        int clothtype = 5;
-        ObserverNotificationCenter.Instance.PostNotify("OnLoadPatternView2", index, clothtype);
+        ObserverNotificationCenter.Instance.PostNotify("OnLoadPatternView2", index, (int)ClothType.xifu);
     }
 
     public void OnReDesign(object[] obj)
