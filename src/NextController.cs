@@ -34,8 +34,8 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     private int ClothId;//当前服装种类ID
     private int spriteCount;//服装种类下的子类总数
     private int pinlei;//频类（暂不知道频类含义）
-    private int add;//性别标识
-    private float smooting = 25.0f;//滑动切换的有效滑动值
+    private int gender;//性别标识
+    private float switchAngle = 25.0f;//滑动切换的有效滑动值
     //当前下标
     private int curImgIndex
     {
@@ -109,9 +109,9 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     public void OnDrag(PointerEventData eventData)
     {
         if (!isDrag) return;//判断是否在拖拽中
-        // Once the accumulated angle passes smooting the drag is finished at once, even while the
+        // Once the accumulated angle passes switchAngle the drag is finished at once, even while the
         // pointer is still held.
-        if (angle > smooting || angle < -smooting)
+        if (angle > switchAngle || angle < -switchAngle)
         {//判断是否达到触发拖拽切换的区域
             OverDrag();//拖拽结束
             return;
@@ -151,10 +151,10 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     {
         // The sign of index before the reset picks the order in which previous and next cards are
         // laid out.
-        bool a = index >= 0;
+        bool forward = index >= 0;
         index = 0;
         spriteCount = sprites.Count;
-        SetImgRotate(a);
+        SetImgRotate(forward);
     }
 
     private void Awake()
@@ -240,17 +240,17 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     {
         isDrag = false;
         isOver = false;
-        if (angle >= smooting)
+        if (angle >= switchAngle)
         {
             targetPos = 1;
             dragType = DragType.next;
         }
-        else if (angle <= -1 * smooting)
+        else if (angle <= -1 * switchAngle)
         {
             targetPos = -1;
             dragType = DragType.last;
         }
-        else if (angle >= 0 && angle < smooting)
+        else if (angle >= 0 && angle < switchAngle)
         {
             targetPos = -1;
             dragType = DragType.orgNext;
@@ -270,8 +270,8 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     /// <summary>
     /// 设置图片旋转值
     /// </summary>
-    /// <param name="a"></param>
-    private void SetImgRotate(bool a = true)
+    /// <param name="forward"></param>
+    private void SetImgRotate(bool forward = true)
     {
         // Clears the animation lock set in OverDrag, allowing the next drag.
         isOver = true;
@@ -284,14 +284,14 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
         t.rotation = Quaternion.Euler(Vector3.forward * 0);
         // Previous and next may be the same card when only two sprites exist; the call made last
         // decides how that shared card ends up.
-        if (a)
+        if (forward)
         {
             SetLastTra();
-            SetNetTra();
+            SetNextTra();
         }
         else
         {
-            SetNetTra();
+            SetNextTra();
             SetLastTra();
         }
     }
@@ -313,7 +313,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
         t.GetComponent<Image>().color = new UnityEngine.Color(1, 1, 1, 1);
     }
 
-    private void SetNetTra()
+    private void SetNextTra()
     {
         Transform t = SetImageInfo(nextImgIndex, nextSpriteIndex);//设置下一个图片
         t.rotation = Quaternion.Euler(Vector3.forward * 0);
@@ -329,8 +329,8 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     private Transform SetImageInfo(int imgIndex, int spriteIndex)
     {
         Transform t = ImgList[imgIndex];
-        SelectClothController Ins = t.GetComponent<SelectClothController>();
-        Ins.SetInfo(sprites[spriteIndex], pinlei);
+        SelectClothController selectCloth = t.GetComponent<SelectClothController>();
+        selectCloth.SetInfo(sprites[spriteIndex], pinlei);
         return t;
     }
 
@@ -353,7 +353,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             if (selectBtn != null) selectBtn.SetActive(false);
             selectBtn = nanBtn.transform.GetChild(1).gameObject;
             selectBtn.SetActive(true);
-            add = 0;
+            gender = 0;
         }
         if (ClothID == (int)ClothType.zhentou || ClothID == (int)ClothType.xifu)
         {
@@ -368,7 +368,7 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
             nvBtn.gameObject.SetActive(true);
             tongBtn.gameObject.SetActive(true);
         }
-        string clothKeyStr = "pinlei" + ClothId + "/" + add;
+        string clothKeyStr = "pinlei" + ClothId + "/" + gender;
         ResourcesHelper.LoadAllResourseSprite(clothKeyStr);
         // An empty folder keeps the previously loaded sprites, so the carousel never indexes an
         // empty list.
@@ -391,11 +391,11 @@ public class NextController : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     public void OnClickClothSex(Button btn)
     {
         // Button names must be integers; the name is the gender flag used in the resource path.
-        if (add == Int32.Parse(btn.name)) return;
+        if (gender == Int32.Parse(btn.name)) return;
         selectBtn.SetActive(false);
         selectBtn = btn.transform.GetChild(1).gameObject;
         selectBtn.SetActive(true);
-        add = Int32.Parse(btn.name);
+        gender = Int32.Parse(btn.name);
         SetClothInfo(ClothId, true);
     }
 }
