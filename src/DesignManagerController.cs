@@ -45,9 +45,9 @@ public class DesignManagerController : MonoBehaviour {
         ClearContentObjects(designListContent);
 
         // Inactive designs stay in the local data but are not listed.
-        foreach (DesignData dreamData in AppLocalData.designData.Values) {
+        foreach (DesignData design in AppLocalData.designData.Values) {
             // 可用的情况下才添加到对应的列表
-            if (dreamData.active) {
+            if (design.active) {
                 GameObject designPrefabRef = Instantiate(designPicturePrefab);
                 designPrefabRef.transform.SetParent(designListContent.transform);
                 // Reset scale after reparenting so the item is not resized by the content's
@@ -55,7 +55,7 @@ public class DesignManagerController : MonoBehaviour {
                 designPrefabRef.transform.localScale = Vector3.one;
 
                 RawImage image = designPrefabRef.GetComponentInChildren<RawImage>();
-                Texture2D tex = ResourcesHelper.GetUserTexture(dreamData.previewName);
+                Texture2D tex = ResourcesHelper.GetUserTexture(design.previewName);
 
                 // Falls back to a bundled texture when the design has no saved preview.
                 if (tex == null) {
@@ -67,7 +67,7 @@ public class DesignManagerController : MonoBehaviour {
                 Button[] designPicturebtnArray = designPrefabRef.GetComponentsInChildren<Button>();
                 // Copied into a local so each lambda captures this design's id rather than the
                 // loop variable.
-                int designID = dreamData.idDesign;
+                int designID = design.idDesign;
 
                 if (designPicturebtnArray != null) {
                     // 重新设计绑定
