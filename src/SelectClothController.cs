@@ -23,11 +23,11 @@ public class SelectClothController : MonoBehaviour
         btn.onClick.RemoveAllListeners();
         // The sprite name has to be an integer index into modelsData, otherwise int.Parse throws.
         int index = int.Parse(sprite.name);
-        string str = AppLocalData.modelsData[index].ModelName;
+        string modelName = AppLocalData.modelsData[index].ModelName;
         // The first four characters of the model name have to be digits; they are the key into
         // modelInfoDic.
-        int number = int.Parse(str.Substring(0, 4));
-        ModelServerInfoData infodata = AppLocalData.modelInfoDic[number].result;
+        int modelKey = int.Parse(modelName.Substring(0, 4));
+        ModelServerInfoData infodata = AppLocalData.modelInfoDic[modelKey].result;
         titleText.text = infodata.name;
         btn.onClick.AddListener(() =>
         {
