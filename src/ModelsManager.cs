@@ -104,8 +104,7 @@ public class ModelsManager : MonoBehaviour
     /// </summary>
     private void ChangeTexture(object[] obj)
     {
-        Texture2D t2d = obj[0] as Texture2D;
-        this.ChangeCurrentModelTexture(t2d);
+        this.ChangeCurrentModelTexture(obj[0] as Texture2D);
     }
 
     public void ChangeCurrentModelTexture(Texture2D texture)
@@ -121,9 +120,9 @@ public class ModelsManager : MonoBehaviour
             if (luoKouUrl != string.Empty)
             {
                 string luoKouMd5 = CacheImage.GetMD5WithString(ref luoKouUrl);
-                CacheImage.Cache(Player.Instance, (t2) =>
+                CacheImage.Cache(Player.Instance, (luoKouTexture) =>
                 {
-                    SetLuoKou(t2);
+                    SetLuoKou(luoKouTexture);
                 }, luoKouUrl).DownLoad(luoKouUrl, luoKouMd5);
             }
             this.FabricName = texture.name;
@@ -211,7 +210,7 @@ public class ModelsManager : MonoBehaviour
             }
         }
     }
-    private void InstatiateModel(int modelID)
+    private void InstantiateModel(int modelID)
     {
         // Any earlier instance in the pool for this id is replaced. ClearCurrDesign destroys the
         // old GameObject, but the pool keeps the newest reference.
@@ -239,7 +238,7 @@ public class ModelsManager : MonoBehaviour
 
         if (AppLocalData.designData.ContainsKey(designID))
         {
-            this.InstatiateModel(AppLocalData.currModelId);
+            this.InstantiateModel(AppLocalData.currModelId);
             this.GetModelRenders(false);
             //先加载过款面料
             if (modelRenders.Count > 0)
@@ -288,8 +287,8 @@ public class ModelsManager : MonoBehaviour
                         // null and .name throws.
                         if (AppStickers.instance.StickersInfoById.Count > 0 && AppStickers.instance.TextureIsSticker(textureName))
                         {
-                            Transform trans1 = modelRenders[clothItemName].transform.parent;
-                            foreach (Transform t in trans1)
+                            Transform partParent = modelRenders[clothItemName].transform.parent;
+                            foreach (Transform t in partParent)
                             {
                                 string childrenName = t.gameObject.GetComponent<Renderer>().name;
                                 AppStickers.instance.GetStickerTexture(AppStickers.instance.StickersInfoById[textureName].LocalStickerPath, textureName, childrenName);
@@ -307,14 +306,14 @@ public class ModelsManager : MonoBehaviour
         }
         else
         {
-            InstatiateModel(AppLocalData.currModelId);
+            InstantiateModel(AppLocalData.currModelId);
             Texture2D texture = models[AppLocalData.currModelId].defaultTexture;
             ChangeCurrentModelTexture(texture);
             string luoKouUrl = Player.Instance.GetLuokouTexture(texture.name);
             string luoKouMd5 = CacheImage.GetMD5WithString(ref luoKouUrl);
-            CacheImage.Cache(Player.Instance, (t2) =>
+            CacheImage.Cache(Player.Instance, (luoKouTexture) =>
             {
-                SetLuoKou(t2);
+                SetLuoKou(luoKouTexture);
             }, luoKouUrl).DownLoad(luoKouUrl, luoKouMd5);
         }
         Debug.LogError("StickerCount=" + StickerCount);
@@ -347,7 +346,7 @@ public class ModelsManager : MonoBehaviour
             Renderer[] clothItemRenders_D = modelPool[AppLocalData.currModelId].GetComponentsInChildren<Renderer>();
             if (clothItemRenders_D != null)
             {
-                string[] textrueNames = new string[clothItemRenders_D.Length];
+                string[] textureNames = new string[clothItemRenders_D.Length];
                 // The arrays are sized to all renderers found. Entries for renderers without
                 // materials stay null or 0, so indexes stay aligned with the renderer order.
                 string[] clothItems = new string[clothItemRenders_D.Length];
@@ -362,7 +361,7 @@ public class ModelsManager : MonoBehaviour
                 {
                     if (clothItemRenders_D[i].materials.Length > 0)
                     {
-                        textrueNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
+                        textureNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
                         clothItems[i] = (clothItemRenders_D[i].name);
 
                         textureScaleX[i] = (clothItemRenders_D[i].material.mainTextureScale.x);
@@ -376,7 +375,7 @@ public class ModelsManager : MonoBehaviour
                 }
                 if (AppLocalData.designData.ContainsKey(AppLocalData.currDesignId))//修改设计
                 {
-                    AppLocalData.designData[AppLocalData.currDesignId].textures = textrueNames;
+                    AppLocalData.designData[AppLocalData.currDesignId].textures = textureNames;
                     AppLocalData.designData[AppLocalData.currDesignId].clothItems = clothItems;
                     AppLocalData.designData[AppLocalData.currDesignId].colorR = colorR;
                     AppLocalData.designData[AppLocalData.currDesignId].colorG = colorG;
@@ -397,7 +396,7 @@ public class ModelsManager : MonoBehaviour
                         clothType = (int)AppLocalData.currClothType,
                         idCategory = AppLocalData.currCategoryId,
                         idModel = AppLocalData.currModelId,//根据当前服装类型决定模型的id
-                        textures = textrueNames,
+                        textures = textureNames,
                         clothItems = clothItems,
                         colorR = colorR,
                         colorB = colorB,
@@ -426,7 +425,7 @@ public class ModelsManager : MonoBehaviour
         {
             return null;
         }
-        string[] textrueNames = new string[clothItemRenders_D.Length];
+        string[] textureNames = new string[clothItemRenders_D.Length];
         string[] clothItems = new string[clothItemRenders_D.Length];
 
         List<string> details = new List<string>();
@@ -434,7 +433,7 @@ public class ModelsManager : MonoBehaviour
         {
             if (clothItemRenders_D[i].materials.Length > 0)
             {
-                textrueNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
+                textureNames[i] = (clothItemRenders_D[i].material.mainTexture == null ? "Null" : clothItemRenders_D[i].material.mainTexture.name);
                 clothItems[i] = (clothItemRenders_D[i].name);
                 // A detail is either a renderer whose parent is tagged "detail", or one whose
                 // grandparent is. In the grandparent case the parent's name is added, once per run
@@ -458,7 +457,7 @@ public class ModelsManager : MonoBehaviour
 
         OrderModelInfoData data = new OrderModelInfoData
         {
-            textures = textrueNames,
+            textures = textureNames,
             clothItems = clothItems,
             previewName = aPreviewName,
             details = details,
@@ -467,9 +466,7 @@ public class ModelsManager : MonoBehaviour
 
         // Uses JsonUtility, so only fields it can serialise on OrderModelInfoData appear in the
         // exported JSON.
-        string json = JsonUtility.ToJson(data);
-
-        return json;
+        return JsonUtility.ToJson(data);
     }
 
     public void ClearCurrDesign()
@@ -956,11 +953,11 @@ public class ModelsManager : MonoBehaviour
             if (compt != null)
             {
                 compt.gameObject.SetActive(isActive);
-                Texture t2ds = Resources.Load<Texture>(path);
+                Texture texture = Resources.Load<Texture>(path);
                 for (int i = 0; i < compt.childCount; i++)
                 {
                     Renderer rendererCompt = compt.GetChild(i).GetComponent<Renderer>();
-                    rendererCompt.material.mainTexture = t2ds;
+                    rendererCompt.material.mainTexture = texture;
                 }
             }
         }
@@ -989,8 +986,8 @@ public class ModelsManager : MonoBehaviour
                 compt.gameObject.SetActive(isActive);
                 if (t != null)
                 {
-                    int count1 = compt.childCount;
-                    for (int i = 0; i < count1; i++)
+                    int childCount = compt.childCount;
+                    for (int i = 0; i < childCount; i++)
                     {
                         Renderer rendererCompt = compt.GetChild(i).GetComponent<Renderer>();
                         rendererCompt.material.mainTexture = t;
