@@ -33,7 +33,7 @@ public class CenterAddressController : MonoBehaviour {
 
     [SerializeField] private Toggle defaultToggle;
 
-    private List<GameObject> addressInfoBtnLit = new List<GameObject>();
+    private List<GameObject> addressInfoBtnList = new List<GameObject>();
 
     private List<GameObject> cityInfoList = new List<GameObject>();
 
@@ -45,7 +45,7 @@ public class CenterAddressController : MonoBehaviour {
 
     private int provinceIndex;
 
-    private int tmepProvinceIndex;
+    private int tempProvinceIndex;
 
     private int cityIndex;
 
@@ -92,15 +92,15 @@ public class CenterAddressController : MonoBehaviour {
             Toggle toggle = obj.GetComponent<Toggle>();
             // Index 0 of provinceList and of each city list acts as "none selected": it is never
             // accepted as a choice.
-            provincesBtn.GetComponentInChildren<Text>().text = AppLocalData.provinceList[tmepProvinceIndex];
+            provincesBtn.GetComponentInChildren<Text>().text = AppLocalData.provinceList[tempProvinceIndex];
             if (type == 2)
             {
-                citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]][tmepProvinceIndex == provinceIndex ? cityIndex : 0];
+                citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tempProvinceIndex]][tempProvinceIndex == provinceIndex ? cityIndex : 0];
             }
             // Setting isOn here runs before the new listener is attached, so preselecting an item
             // does not trigger a selection.
             // A tentative province has no city chosen yet, so its placeholder entry is ticked.
-            toggle.isOn = type == 1 ? i == tmepProvinceIndex : i == (tmepProvinceIndex == provinceIndex ? cityIndex : 0);
+            toggle.isOn = type == 1 ? i == tempProvinceIndex : i == (tempProvinceIndex == provinceIndex ? cityIndex : 0);
             toggle.onValueChanged.AddListener((bool isOn) =>
             {
                 if (isOn)
@@ -110,15 +110,15 @@ public class CenterAddressController : MonoBehaviour {
                     {
                         // The province is only tentative until a city is picked; provinceIndex
                         // changes in citySelectFinish.
-                        tmepProvinceIndex = index;
+                        tempProvinceIndex = index;
                         Debug.LogError(index);
-                        provincesBtn.GetComponentInChildren<Text>().text = AppLocalData.provinceList[tmepProvinceIndex];
+                        provincesBtn.GetComponentInChildren<Text>().text = AppLocalData.provinceList[tempProvinceIndex];
 
-                        CreateCityInfo(AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]], 2);
+                        CreateCityInfo(AppLocalData.cityDic[AppLocalData.provinceList[tempProvinceIndex]], 2);
                     }
                     else if (type == 2)
                     {
-                        citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]][index];
+                        citybtn.GetComponentInChildren<Text>().text = AppLocalData.cityDic[AppLocalData.provinceList[tempProvinceIndex]][index];
                         citySelectFinish(index);
                     }
                 }
@@ -133,8 +133,8 @@ public class CenterAddressController : MonoBehaviour {
         if (index == 0)
             return;
         cityIndex = index;
-        provinceIndex = tmepProvinceIndex;
-        string province = AppLocalData.provinceList[tmepProvinceIndex];
+        provinceIndex = tempProvinceIndex;
+        string province = AppLocalData.provinceList[tempProvinceIndex];
         cityInfo.text = string.Format("{0}  {1}", province, AppLocalData.cityDic[province][index]);
         SelectCity.SetActive(false);
     }
@@ -160,14 +160,14 @@ public class CenterAddressController : MonoBehaviour {
 
     public void OnClickCityBtn()
     {
-        CreateCityInfo(AppLocalData.cityDic[AppLocalData.provinceList[tmepProvinceIndex]], 2);
+        CreateCityInfo(AppLocalData.cityDic[AppLocalData.provinceList[tempProvinceIndex]], 2);
     }
 
     public void cityDropdpwnValueChange(int index)
     {
         cityIndex = index;
-        provinceIndex = tmepProvinceIndex;
-        string province = AppLocalData.provinceList[tmepProvinceIndex];
+        provinceIndex = tempProvinceIndex;
+        string province = AppLocalData.provinceList[tempProvinceIndex];
         cityInfo.text = string.Format("{0}  {1}", province, AppLocalData.cityDic[province][index]);
     }
 
@@ -226,8 +226,8 @@ public class CenterAddressController : MonoBehaviour {
 
         // Old rows are hidden rather than destroyed and reused by position below; rows destroyed
         // by their delete button are dropped.
-        addressInfoBtnLit.RemoveAll(item => item == null);
-        foreach (var item in addressInfoBtnLit)
+        addressInfoBtnList.RemoveAll(item => item == null);
+        foreach (var item in addressInfoBtnList)
         {
             item.SetActive(false);
         }
@@ -237,16 +237,16 @@ public class CenterAddressController : MonoBehaviour {
         {
             AddressData address = list[i];
             GameObject obj;
-            if (i < addressInfoBtnLit.Count)
+            if (i < addressInfoBtnList.Count)
             {
-                obj = addressInfoBtnLit[i];
+                obj = addressInfoBtnList[i];
             }
             else
             {
                 obj = Instantiate(addressInfoPre);
                 obj.transform.SetParent(addressInfoParent);
                 obj.transform.localScale = Vector3.one;
-                addressInfoBtnLit.Add(obj);
+                addressInfoBtnList.Add(obj);
             }
 
             obj.SetActive(true);
@@ -274,7 +274,7 @@ public class CenterAddressController : MonoBehaviour {
                 phoneFiled.text = data.addressPhone;
                 addressFiled.text = data.address;
                 provinceIndex = data.provinces;
-                tmepProvinceIndex = data.provinces;
+                tempProvinceIndex = data.provinces;
                 cityIndex = data.city;
                 // The saved province and city indexes are looked up directly in the lists, so they
                 // must still be in range for the current data.
@@ -292,7 +292,7 @@ public class CenterAddressController : MonoBehaviour {
             addressFiled.text = string.Empty;
             cityInfo.text = string.Empty;
             // A new address starts with no region, as its empty region text shows.
-            provinceIndex = tmepProvinceIndex = cityIndex = 0;
+            provinceIndex = tempProvinceIndex = cityIndex = 0;
             isSave = true;
         }
         editGame.SetActive(true);

@@ -33,7 +33,7 @@ public class PayController : MonoBehaviour
     string size;
     bool isAddress;   //是否存在地址
     bool isSave;
-    List<GameObject> addressInfoBtnLit = new List<GameObject>();
+    List<GameObject> addressInfoBtnList = new List<GameObject>();
     List<GameObject> cityInfoList = new List<GameObject>();
 
 
@@ -135,7 +135,7 @@ public class PayController : MonoBehaviour
     string cityStr;
     string proStr;
     int provinceIndex;
-    int tmepProvinceIndex;
+    int tempProvinceIndex;
     int cityIndex;
     #endregion
     private void Start()
