@@ -22,7 +22,7 @@ public class ShoppingCarController : MonoBehaviour
     private GameObject bottom;
     [SerializeField]
     private Text AmountText;
-    private Action CallBcke = null;
+    private Action CallBack = null;
 
     private Dictionary<int, ShoppingCarInfoData> Buylist;
     private Dictionary<int, ShoppingCarInfoData> Changelist;
@@ -91,9 +91,9 @@ public class ShoppingCarController : MonoBehaviour
     //关闭当前的obj
     public void OnClickCloseBtn()
     {
-        // Closing waits until every pending change has been sent; RemoveChangeList calls CallBcke
+        // Closing waits until every pending change has been sent; RemoveChangeList calls CallBack
         // once Changelist is empty.
-        CallBcke = CloseShopcarCanvas;
+        CallBack = CloseShopcarCanvas;
         if (Changelist.Count == 0)
             CloseShopcarCanvas();
         else
@@ -218,12 +218,12 @@ public class ShoppingCarController : MonoBehaviour
         // cleared.
         if(Changelist.Count == 0)
         {
-            if(CallBcke != null)
+            if(CallBack != null)
             {
                 UIManager.Instance.CloseUI(GlobalConstant.UIName.WaitCanvas);
-                CallBcke();
+                CallBack();
             }
-            CallBcke = null;
+            CallBack = null;
         }
     }
 
@@ -257,11 +257,11 @@ public class ShoppingCarController : MonoBehaviour
     {
         // Checkout first sends any pending changes so the order uses the quantities and sizes on
         // the server; PayAction runs once they are confirmed.
-        CallBcke = PayAction;
+        CallBack = PayAction;
         if (Changelist.Count == 0)
         {
-            CallBcke();
-            CallBcke = null;
+            CallBack();
+            CallBack = null;
         }
         else
             ObserverNotificationCenter.Instance.PostNotify("UpdateShopCar", Changelist);
