@@ -27,7 +27,7 @@ public class OrderInfoShowController : MonoBehaviour
     [SerializeField] RectTransform itemShowRect;
     private List<GameObject> itemList = new List<GameObject>();
 
-    private void SeTBtnsActive()
+    private void SetBtnsInactive()
     {
         logisticsBtn.SetActive(false);
         urgeBtn.SetActive(false);
@@ -41,7 +41,7 @@ public class OrderInfoShowController : MonoBehaviour
     {
         // All state buttons are hidden first, so a reused card shows only the buttons for the new
         // state; only an unpaid order shows deleteBtn.
-        SeTBtnsActive();
+        SetBtnsInactive();
         info = orderInfo;
         if (orderInfo != null)
         {
