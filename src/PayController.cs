@@ -87,7 +87,7 @@ public class PayController : MonoBehaviour
 
     private ModelsManager modelsManager;
     private SceneController sceneController;
-    private string stylyJson;
+    private string styleJson;
     private int shellFabricId;
     private int chartletId;
     private int shoppingCarId;
@@ -235,7 +235,7 @@ public class PayController : MonoBehaviour
         SetToggle(yinshuaStr, yinshuaToggle);
 
     }
-    private void SetModelImge(Texture2D texture)
+    private void SetModelImage(Texture2D texture)
     {
         sizeModelImg.texture = texture;
         modelImg.texture = texture;
@@ -477,7 +477,7 @@ public class PayController : MonoBehaviour
         CountText.text = data.quantity.ToString();
         count = data.quantity;
         Texture2D texture = Player.Instance.OrderModelDic[data.screenshotFront];
-        SetModelImge(texture);
+        SetModelImage(texture);
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ public class PayController : MonoBehaviour
         }
         Texture2D modelTex = sceneController.GetCaptureScreen();
 
-        SetModelImge(modelTex);
+        SetModelImage(modelTex);
         isShopping = index;
         Debug.LogError(ifChartlet);
         switch (index)
@@ -676,7 +676,7 @@ public class PayController : MonoBehaviour
 
         List<string> photoList = list[0] as List<string>;
 
-        stylyJson = modelsManager.GetModelInfo(modelId.ToString());
+        styleJson = modelsManager.GetModelInfo(modelId.ToString());
         shellFabricId = Player.Instance.GetshellFabricId(modelsManager.FabricName);
         chartletId = 0;
 
@@ -698,7 +698,7 @@ public class PayController : MonoBehaviour
         photoList.Add(subOrderData.screenshotFront);
         photoList.Add(subOrderData.screenshotVerso);
 
-        stylyJson = subOrderData.styleJson;
+        styleJson = subOrderData.styleJson;
         shellFabricId = subOrderData.shellFabricId;
         chartletId = subOrderData.chartletId;
 
@@ -724,7 +724,7 @@ public class PayController : MonoBehaviour
         formData.AddField("userId", LoginController.userServerLoginData.result.user.id);
         formData.AddField("modelId", modelId);
         formData.AddField("shellFabricId", shellFabricId);
-        formData.AddField("styleJson", stylyJson);
+        formData.AddField("styleJson", styleJson);
         formData.AddField("quantity", count);
         formData.AddField("size", size);
         formData.AddField("screenshotFront", list[0]);
@@ -791,7 +791,7 @@ public class PayController : MonoBehaviour
         formData.AddField("screenshotFront", list[0]);
         formData.AddField("screenshotVerso", list[1]);
         formData.AddField("modeOfPayment", payType);
-        formData.AddField("styleJson", stylyJson);
+        formData.AddField("styleJson", styleJson);
         formData.AddField("remark", remarkInput.text);
         int chartlet = ifChartlet == true ? 1 : 0;
         formData.AddField("ifChartlet", chartlet);
