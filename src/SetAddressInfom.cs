@@ -17,21 +17,21 @@ public class SetAddressInfom : MonoBehaviour
     private void Start()
     {
         // Only switching on stores the default; switching off leaves the saved id in place.
-        DefaultToggle.onValueChanged.AddListener((a)=> {
-            if (a)
+        DefaultToggle.onValueChanged.AddListener((isOn)=> {
+            if (isOn)
             {
-                SetDefualtAddress();
+                SetDefaultAddress();
             }
 
         });
     }
 
-    public void SetInfo(int index)
+    public void SetInfo(int addressId)
     {
-        id = index;
-        AddressData data = AppLocalData.addressInfoDic[index];
+        id = addressId;
+        AddressData data = AppLocalData.addressInfoDic[addressId];
         // The default address is the one whose id is stored under "addressID" in PlayerPrefs.
-        DefaultToggle.isOn = PlayerPrefs.GetInt("addressID") == index;
+        DefaultToggle.isOn = PlayerPrefs.GetInt("addressID") == addressId;
         nameText.text = data.addressName;
         phoneText.text = data.addressPhone;
         // provinces and city are indexes, province into provinceList, city into that province's
@@ -44,7 +44,7 @@ public class SetAddressInfom : MonoBehaviour
     /// <summary>
     /// 设置默认地址
     /// </summary>
-    private void SetDefualtAddress()
+    private void SetDefaultAddress()
     {
         // The indexer throws when id is not in the dictionary, so this null check only covers a
         // stored null entry.
