@@ -197,14 +197,12 @@ public class PayController : MonoBehaviour
         Debug.LogError(AppLocalData.YinHuaPrice);
         if (ifChartlet)
         {
-            string temp = "价格 ¥" + (modelInfo.orgPrice + AppLocalData.YinHuaPrice) + " ";
-            deteleText.text = temp;
+            deteleText.text = "价格 ¥" + (modelInfo.orgPrice + AppLocalData.YinHuaPrice) + " ";
             sizeModelPrice.text = "¥" + (modelInfo.price + AppLocalData.YinHuaPrice);
         }
         else
         {
-            string temp = "价格 ¥" + modelInfo.orgPrice + " ";
-            deteleText.text = temp;
+            deteleText.text = "价格 ¥" + modelInfo.orgPrice + " ";
             sizeModelPrice.text = "¥" + modelInfo.price;
         }
 
@@ -221,14 +219,12 @@ public class PayController : MonoBehaviour
 
         if (ifChartlet)
         {
-            string temp = "价格 ¥" + (modelInfo.orgPrice + AppLocalData.YinHuaPrice) + " ";
-            deteleText.text = temp;
+            deteleText.text = "价格 ¥" + (modelInfo.orgPrice + AppLocalData.YinHuaPrice) + " ";
             sizeModelPrice.text = "¥" + (modelInfo.price + AppLocalData.YinHuaPrice);
         }
         else
         {
-            string temp = "价格 ¥" + modelInfo.orgPrice + " ";
-            deteleText.text = temp;
+            deteleText.text = "价格 ¥" + modelInfo.orgPrice + " ";
             sizeModelPrice.text = "¥" + modelInfo.price;
         }
         SetToggle(sizeStr, sizeToggle);
