@@ -126,7 +126,6 @@ public class OrderInfoShowController : MonoBehaviour
         // "1000" becomes 10,000,000 ticks, which is 1 s.
         long lTime = long.Parse(timeStamp + "0000");
         TimeSpan toNow = new TimeSpan(lTime);
-        DateTime dtResult = start.Add(toNow);
         return start.Add(toNow);
     }
     //查看物流
