@@ -27,7 +27,7 @@ public class OrderInfoShowController : MonoBehaviour
     [SerializeField] RectTransform itemShowRect;
     private List<GameObject> itemList = new List<GameObject>();
 
-    private void SeTBtnsActive()
+    private void SetBtnsInactive()
     {
         logisticsBtn.SetActive(false);
         urgeBtn.SetActive(false);
@@ -41,7 +41,7 @@ public class OrderInfoShowController : MonoBehaviour
     {
         // All state buttons are hidden first, so a reused card shows only the buttons for the new
         // state; only an unpaid order shows deleteBtn.
-        SeTBtnsActive();
+        SetBtnsInactive();
         info = orderInfo;
         if (orderInfo != null)
         {
@@ -126,7 +126,6 @@ public class OrderInfoShowController : MonoBehaviour
         // "1000" becomes 10,000,000 ticks, which is 1 s.
         long lTime = long.Parse(timeStamp + "0000");
         TimeSpan toNow = new TimeSpan(lTime);
-        DateTime dtResult = start.Add(toNow);
         return start.Add(toNow);
     }
     //查看物流
