@@ -66,14 +66,14 @@ public class FeedbackCanvasController : MonoBehaviour
         // With a photo, it is uploaded first and its returned URL goes into the feedback; without
         // one, picUrl is sent empty.
         if (bytes != null) {
-            StartCoroutine(UpLoadUserHead(bytes));
+            StartCoroutine(UpLoadPhoto(bytes));
         } else {
             StartCoroutine(SaveFeedBack(string.Empty));
         }
     }
 
     //Request Photo
-    IEnumerator UpLoadUserHead(byte[] bytes) {
+    IEnumerator UpLoadPhoto(byte[] bytes) {
         WWWForm formData = new WWWForm();
         formData.AddBinaryData("file", bytes);
 
